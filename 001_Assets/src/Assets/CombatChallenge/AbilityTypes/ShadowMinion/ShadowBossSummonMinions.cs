@@ -1,0 +1,65 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.Assertions.Comparers;
+
+public class ShadowBossSummonMinions : Ability
+{
+    public UpdatedCombatChallengeEntity_SummonedShadowMinion ShadowMinionPrefab;
+
+    public override bool CanAICast(UpdatedCombatChallengeEntity caster)
+    {
+        var spawnPoints = caster.GetComponent<ShadowBossSpawnPoints>();
+        return spawnPoints.SummonedMinions.Count < 3;
+    }
+
+    protected override IEnumerator CastChain(AbilityContext context)
+    {
+        Debug.Log("Boss summoning minion");
+        context.NewCaster.PlayAnimation("Summon Minions", false, 0.1f);
+        context.NewCaster.PlayIdleAnimation(true, true, 0.3f, false);
+        var shadowBossMinion = context.NewCaster.GetComponent<ShadowBossSpawnPoints>();
+        if (shadowBossMinion)
+        {
+            for (int i = shadowBossMinion.SummonedMinions.Count - 1; i >= 0; i--)
+            {
+                if (shadowBossMinion.SummonedMinions[i] == null || !shadowBossMinion.SummonedMinions[i].Alive)
+                {
+                    if (shadowBossMinion.SummonedMinions[i] != null)
+                    {
+                        shadowBossMinion.SummonedMinions[i].gameObject.SetActive(false);
+                    }
+                    shadowBossMinion.SummonedMinions.RemoveAt(i);
+                }
+            }
+            List<Transform> validSpots = new List<Transform>();
+            foreach (var spot in shadowBossMinion.SummoningSpots)
+            {
+                var shadowMinion = shadowBossMinion.SummonedMinions.Find(x => x.SummonedAt == spot);
+                if (shadowMinion == null)
+                {
+                    Debug.Log(spot.name + " is open");
+                    validSpots.Add(spot);
+                }
+                else
+                {
+                    Debug.Log(spot.name + " taken by " + shadowMinion.name);
+                }
+            }
+
+            var choice = ExtRandom<Transform>.Choice(validSpots);
+            if (choice != null)
+            {
+                var m = (UpdatedCombatChallengeEntity_SummonedShadowMinion)Instantiate(ShadowMinionPrefab, choice.transform.position, choice.transform.rotation);
+                m.ActionsLeft = 0;
+                m.SummonedAt = choice;
+                shadowBossMinion.SummonedMinions.Add(m);
+                ((UpdatedCombatChallenge) context.Challenge).AddEntity(m);
+            }
+
+        }
+        yield return new WaitForSeconds(1.0f);
+        Finish(context);
+        yield return null;
+    }   
+}

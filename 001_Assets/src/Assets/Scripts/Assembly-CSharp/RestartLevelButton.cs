@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RestartLevelButton : MonoBehaviour
+{
+	void OnClick()
+	{
+		Application.LoadLevel(Application.loadedLevel);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CameraLockObject : MonoBehaviour 
+{
+	public GameObject EnemyHealthLock;
+
+	public GameObject HealthLock;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ChallengeScript_FirstAdventureGUIDisplay : ChallengeScriptGUIDisplay 
+{
+	void Reveal()
+	{
+	}
+}

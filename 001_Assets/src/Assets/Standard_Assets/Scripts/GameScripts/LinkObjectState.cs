@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LinkObjectState : MonoBehaviour
+{
+	public GameObject LinkedTo;
+
+	private void Update()
+	{
+		gameObject.SetActive(LinkedTo.activeInHierarchy);
+	}
+}

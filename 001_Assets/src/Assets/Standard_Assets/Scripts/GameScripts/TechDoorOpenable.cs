@@ -1,0 +1,55 @@
+using UnityEngine;
+
+public class TechDoorOpenable : MonoBehaviour
+{
+	public string AnimationToPlay;
+	public Animation PlayAnimationOn;
+	public GameObject GreenLight;
+	public GameObject RedLight;
+	public bool StartsOpen;
+
+	private void Start()
+	{
+		if (StartsOpen)
+		{
+            Open();
+		}
+	}
+
+	public void Open()
+	{
+		if (PlayAnimationOn != null)
+		{
+		    PlayAnimationOn[AnimationToPlay].speed = 1;
+
+			PlayAnimationOn.Play(AnimationToPlay);
+		}
+		if ((bool)GreenLight)
+		{
+			GreenLight.SetActive(true);
+		}
+		if ((bool)RedLight)
+		{
+			RedLight.SetActive(false);
+		}
+	}
+
+    public void Close()
+    {
+        if (PlayAnimationOn != null)
+        {
+            PlayAnimationOn[AnimationToPlay].speed = -1;
+            PlayAnimationOn[AnimationToPlay].normalizedTime = 1;
+
+            PlayAnimationOn.Play(AnimationToPlay);
+        }
+        if ((bool)GreenLight)
+        {
+            GreenLight.SetActive(false);
+        }
+        if ((bool)RedLight)
+        {
+            RedLight.SetActive(true);
+        }
+    }
+}

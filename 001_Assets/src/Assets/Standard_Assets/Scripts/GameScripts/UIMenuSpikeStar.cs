@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIMenuSpikeStar : MonoBehaviour
+{
+	public List<UISprite> Spikes;
+}

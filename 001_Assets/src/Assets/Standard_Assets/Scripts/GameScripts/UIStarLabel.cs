@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIStarLabel : MonoBehaviour
+{
+	private int value;
+	public List<UISprite> Stars;
+
+	public virtual void SetValue(int value)
+	{
+		for (int i = 0; i < Stars.Count; i++)
+		{
+			Stars[i].spriteName = "empty";
+		}
+		value = Mathf.Clamp(value, 0, Stars.Count*5);
+
+		for (int j = 0; j < value; j++)
+		{
+			int num = Mathf.FloorToInt((float) j/5f);
+			int num2 = j - num*5 + 1;
+			Stars[num].spriteName = "star_" + num2;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ChapterBookPartOne : ChapterBook
+{
+	public override void OnMouseUpAsButton()
+	{
+		base.OnMouseUpAsButton();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SynchronizeButton : MonoBehaviour {
+	
+	// Update is called once per frame
+	void Update () {
+		gameObject.SetActive(false);
+	}
+}
