@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Signals;
 using System.Collections.Generic;
 
 [Serializable]

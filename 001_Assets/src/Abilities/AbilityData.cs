@@ -12,6 +12,7 @@ public class AbilityData : InstancedMonoBehaviour<AbilityData> {
     public GameObject HitParticlesNormal;
     public GameObject HitParticlesHard;
     #endregion
+    public const string ATTACK = "ATTACK", AATTACK = "ATTACK", ADEFEND = "DEFEND";
 
     public Ability GetAbility(string id) {
         return Array.Find(base.GetComponents<Ability>(), x => x.ID == id);

@@ -13,6 +13,7 @@ public class GenericTriggerAction : MonoBehaviour
     public enum ExecuteOnLinkedType
     {
         EXECUTE_ALL,
+        EXECUTE_ANYTIME = EXECUTE_ALL,
         EXECUTE_ONLY_LINKED,
         EXECUTE_NEVER_LINKED,
     }

@@ -40,7 +40,7 @@ public class BaseAttackAbility : MeleeAbility {
 
     protected override IEnumerator MoveToOriginalChain(AbilityContext context) {
         var caster = context.NewCaster;
-        yield return StartCoroutine(caster.JumpToPoint(context.OriginPoint, 6f, startIdle: true, name: "ReturnFromAttack"));
+        yield return StartCoroutine(caster.JumpToPoint(context.OriginPoint, 6f, moveType: "ReturnFromAttack"));
 
         caster.ReturnedFromAttack();
     }
@@ -94,7 +94,7 @@ public class BaseAttackAbility : MeleeAbility {
 
         // reset back to idle
         caster.Animation[attackAnim].speed = defending ? 0.05f : 1f;
-        caster.PlayIdleAnimation(CrossFade: true);
+        caster.PlayIdleAnimation(crossFade: 0.1f);
 
         float totalAnimationTime = caster.Animation[attackAnim].length;
 
@@ -129,7 +129,7 @@ public class BaseAttackAbility : MeleeAbility {
                     // reward taltaren for making the block with extra spirit
                     PlayerInventory.Instance.GainSpirit(1);
                 }
-            }, speed: speed);
+            }, soundNum: 1, speed: speed);
 
             // we need to land NOW
             yield return new WaitForSeconds(1f - preHitTime);
@@ -202,7 +202,7 @@ public class BaseAttackAbility : MeleeAbility {
         var tapResult = TapCircleResult.FAILED;
         var circle = ChallengeGUI.Instance.QTEHandler.CreateTapCircle(target, 0, "ComboAttack", (id, result) => {
             tapResult = result;
-        }, speed: speed);
+        }, soundNum: 1, speed: speed);
 
         yield return new WaitForSeconds(1f - preHitTime);
 
@@ -215,7 +215,7 @@ public class BaseAttackAbility : MeleeAbility {
         var challenge = (UpdatedCombatChallenge)context.Challenge;
 
         float critMultiplier = (tapResult != TapCircleResult.FAILED ? 2 : 1); // Critical hit if not a miss
-        challenge.HandleAttack(caster, target, false, caster.BaseAttackDamageType, criticalMultiplier: critMultiplier);
+        challenge.HandleAttack(caster, target, false, caster.BaseAttackDamageType, damagePercent: critMultiplier);
 
         this.OnAttackExecuted(context);
 

@@ -119,7 +119,7 @@ public class CombatChallenge : Challenge
 
             e.IsDefending = false;
             e.StunEnded(false);
-            e.PlayIdleAnimation();
+            e.PlayIdleAnimation(false);
         }
 
         if (Gui != null)
@@ -165,7 +165,7 @@ public class CombatChallenge : Challenge
 
         entity.IsDefending = false;
         entity.StunEnded(false);
-        entity.PlayIdleAnimation();
+        entity.PlayIdleAnimation(false);
     }
 
     private void ItemSelected(object[] data)
@@ -248,7 +248,7 @@ public class CombatChallenge : Challenge
         {
             context.SpellId = abilityId;
         }
-        context.Execute();
+        context.Execute(OnFinishedAbility);
     }
 
     private void AISpellSelected(AbilityContext context)
@@ -503,7 +503,7 @@ public class CombatChallenge : Challenge
         currentContext.Caster = ActiveEntity;
 
         currentContext.AddTarget(target);
-        currentContext.Execute();
+        currentContext.Execute(OnFinishedAbility);
     }
 
     private void EntityClicked(CombatChallengeEntity combatChallengeEntity)

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Runtime.Remoting.Messaging;
 using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using System;

@@ -1,10 +1,10 @@
 using UnityEngine;
 
-public class InventoryPartyIcon : MonoBehaviour
+public class InventoryPartyIcon : InventoryIcon
 {
     public UILabel HealthLabel;
 
-    public string CharacterName;
+    public override UILabel TextLabel { get { return HealthLabel; } }
 
     void FixedUpdate()
     {

@@ -227,13 +227,21 @@ public class ChallengeGUI : InstancedMonoBehaviour<ChallengeGUI>
 	}
 }
 
-public class NewTapCircle : MonoBehaviour
+public class NewTapCircle : QTETapCircle
 {
     
 }
 
-public class TapCircleCreator : MonoBehaviour
+public class TapCircleCreator : QTEHandler
 {
+    public NewTapCircle StartNewTapFeature(float lifeTime, Vector3 point, string id, TapCircleTapped onTap, int soundNum, float speed)
+    {
+        var circle = (NewTapCircle)LAHelpers.Instantiate<QTETapCircle>(this, TapCirclePrefab, gameObject, Vector3.zero);
+        circle.LifeTime = lifeTime;
+        circle.OnTap = onTap;
+        circle.GetComponent<UIAnchor>().relativeOffset = point;
+        return circle;
+    }
 }
 
 public class DamageNumbers : MonoBehaviour

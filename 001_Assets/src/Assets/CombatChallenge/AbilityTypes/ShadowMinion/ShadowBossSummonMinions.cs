@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Assertions.Comparers;
 
 public class ShadowBossSummonMinions : Ability
 {

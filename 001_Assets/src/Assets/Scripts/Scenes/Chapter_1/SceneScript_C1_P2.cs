@@ -108,7 +108,7 @@ public class SceneScript_C1_P2 : LevelScript
 
 				if (!challenge.HasBeenCompleted)
 				{
-					challenge.StartChallenge();
+					challenge.StartChallenge(true);
 				}
 				break;
 
@@ -145,7 +145,7 @@ public class SceneScript_C1_P2 : LevelScript
 
 				if (!shadowMinionChallenge6.HasBeenCompleted)
 				{
-					shadowMinionChallenge6.StartChallenge();
+					shadowMinionChallenge6.StartChallenge(true);
 					var combatChallenge = (CombatChallenge) shadowMinionChallenge6;
 
 					if (
@@ -167,7 +167,7 @@ public class SceneScript_C1_P2 : LevelScript
 
 				if (!shadowMinionChallenge7.HasBeenCompleted)
 				{
-					shadowMinionChallenge7.StartChallenge();
+					shadowMinionChallenge7.StartChallenge(true);
 				}
 				break;
 		}

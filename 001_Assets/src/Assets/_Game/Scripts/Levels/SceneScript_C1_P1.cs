@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets._Game.Scripts.Event;
-using Assets._Game.Scripts.Objects.NonPlayer;
 using UnityEngine;
-using UnityStandardAssets.Characters.ThirdPerson;
 
 public class SceneScript_C1_P1 : LevelScript
 {

@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Comic.CharacterStats;
-using Comic.CustomConversations;
-using Comic.PartySelect;
 using UnityEngine;
 
 public class UpdatedCombatChallenge : Challenge {

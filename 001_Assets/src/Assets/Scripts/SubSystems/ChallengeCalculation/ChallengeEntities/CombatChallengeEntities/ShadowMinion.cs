@@ -15,7 +15,7 @@ public class ShadowMinion : CombatChallengeEntityType
 
 	private void Start()
 	{
-        Owner.PlayAnimation("Emerge");
+        Owner.PlayAnimation("Emerge", false);
         Owner.PlayAnimation("Idle", true, 0.1f);
 	}
 

@@ -1,0 +1,5 @@
+public enum AbilityGroup
+{
+    NONE,
+    SPELLS,
+}

@@ -1,0 +1,6 @@
+public enum EntityAnimation
+{
+    IDLE,
+    RUN,
+    JUMP,
+}
