@@ -18,7 +18,7 @@ public class SpiritPotion : Item
 
     public override IEnumerator CastChain(ItemAbility itemab, ItemAbilityContext itemAbilityContext)
     {
-        InstancedMonoBehaviour<NewInventory>.Instance.GainSpirit(3);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.GainSpirit(3);
         yield return new WaitForSeconds(2f);
     }
 }

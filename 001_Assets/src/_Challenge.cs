@@ -56,8 +56,8 @@ public class Challenge : MonoBehaviour {
             GameMenu.Instance.ChallengeHide();
         }
 
-		if (NewInventory.Instance) {
-            NewInventory.Instance.ResetEquippedItems();
+		if (PlayerInventory.Instance) {
+            PlayerInventory.Instance.ResetEquippedItems();
         }
 
         if (false == instant) {

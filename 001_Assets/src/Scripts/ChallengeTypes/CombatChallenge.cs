@@ -83,7 +83,7 @@ public class CombatChallenge : Challenge
     {
 
         // Load Saved Spirit Values.
-        InstancedMonoBehaviour<NewInventory>.Instance.CurrentSpirit = InstancedMonoBehaviour<NewInventory>.Instance.SavedSpirit;
+        InstancedMonoBehaviour<PlayerInventory>.Instance.CurrentSpirit = InstancedMonoBehaviour<PlayerInventory>.Instance.SavedSpirit;
 
         activeEntityIndex = -1;
 
@@ -187,7 +187,7 @@ public class CombatChallenge : Challenge
     {
         currentContext = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility("ITEM").GetContext(ActiveEntity);
 
-        ((ItemAbilityContext) currentContext).Item = InstancedMonoBehaviour<NewInventory>.Instance.EquippedItems[index];
+        ((ItemAbilityContext) currentContext).Item = InstancedMonoBehaviour<PlayerInventory>.Instance.EquippedItems[index];
         ((ItemAbilityContext) currentContext).ItemIndex = index;
         
         if (currentContext.IsFinished)
@@ -214,7 +214,7 @@ public class CombatChallenge : Challenge
         // Check Spirit cost of ability first and exit if player can't afford it!
         Ability casting = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(context.SpellId);
 
-        if (casting.spiritCost > InstancedMonoBehaviour<NewInventory>.Instance.CurrentSpirit)
+        if (casting.spiritCost > InstancedMonoBehaviour<PlayerInventory>.Instance.CurrentSpirit)
         {
             return;
         }
@@ -583,14 +583,14 @@ public class CombatChallenge : Challenge
         Ability ability = AbilityData.Instance.GetAbility(usedAbility.SpellId);
         if (ability != null && ability.spiritCost > 0)
         {
-            InstancedMonoBehaviour<NewInventory>.Instance.RemoveSpirit(ability.spiritCost);
+            InstancedMonoBehaviour<PlayerInventory>.Instance.RemoveSpirit(ability.spiritCost);
         }
         if (usedAbility is ItemAbilityContext)
         {
             ItemAbilityContext ctx = (ItemAbilityContext)usedAbility;
             if (ctx.WasUsed)
             {
-                InstancedMonoBehaviour<NewInventory>.Instance.EquippedItemsUsed[ctx.ItemIndex] = true;
+                InstancedMonoBehaviour<PlayerInventory>.Instance.EquippedItemsUsed[ctx.ItemIndex] = true;
             }
         }
     }

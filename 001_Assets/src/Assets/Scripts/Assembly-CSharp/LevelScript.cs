@@ -320,7 +320,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
     {
         yield return new WaitForSeconds(delay);
 
-        NewInventory.Instance.AddItem(item);
+        PlayerInventory.Instance.AddItem(item);
     }
 
     protected virtual void LoadLevelData()
@@ -365,7 +365,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
         var tlob = PlayerTeam.Instance.GetCharacter("Tlob");
         tlob.SaveLevelData();
 
-        NewInventory.Instance.SaveLevelData();
+        PlayerInventory.Instance.SaveLevelData();
         Journal.Instance.SaveLevelData();
         
         if(levelCompleted>0)
@@ -390,7 +390,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
         var tlob = PlayerTeam.Instance.GetCharacter("Tlob");
         tlob.SaveLevelData();
 
-        NewInventory.Instance.SaveLevelData();
+        PlayerInventory.Instance.SaveLevelData();
         Journal.Instance.SaveLevelData();
         
         if(levelChapter>0)

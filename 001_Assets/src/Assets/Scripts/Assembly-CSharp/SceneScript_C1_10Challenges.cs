@@ -16,9 +16,9 @@ public class SceneScript_C1_10Challenges : SideQuestLevelScript
 
     void Start()
     {
-        NewInventory.Instance.LoadLevelData();
-        NewInventory.Instance.SendInventoryDataToGUI();
-        NewInventory.Instance.CurrentSpirit = SideQuestSpirit;
+        PlayerInventory.Instance.LoadLevelData();
+        PlayerInventory.Instance.SendInventoryDataToGUI();
+        PlayerInventory.Instance.CurrentSpirit = SideQuestSpirit;
     }
 
     public int SideQuestSpirit;
@@ -31,8 +31,8 @@ public class SceneScript_C1_10Challenges : SideQuestLevelScript
         ExitButtonNo.SetActive(true);
         ExitButtonYes.SetActive(true);
 
-        NewInventory.Instance.CurrentSpirit = 0;
-        NewInventory.Instance.SavedSpirit = 0;
+        PlayerInventory.Instance.CurrentSpirit = 0;
+        PlayerInventory.Instance.SavedSpirit = 0;
     }
 
     void ExitButtonNoPressed()
@@ -50,8 +50,8 @@ public class SceneScript_C1_10Challenges : SideQuestLevelScript
 
     public void ChallengeFinished(SideQuestChallengeScript10Challenges challenge)
     {
-        SideQuestSpirit = NewInventory.Instance.CurrentSpirit;
-        NewInventory.Instance.SavedSpirit = SideQuestSpirit;
+        SideQuestSpirit = PlayerInventory.Instance.CurrentSpirit;
+        PlayerInventory.Instance.SavedSpirit = SideQuestSpirit;
 
         this.LastCompletedChallenge = challenge.Challenge;
 

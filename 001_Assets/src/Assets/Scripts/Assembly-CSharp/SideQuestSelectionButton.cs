@@ -12,9 +12,9 @@ public class SideQuestSelectionButton : ChapterSelectionButton
 
     public static Dictionary<string, Action> RewardDelegates = new Dictionary<string, Action>()
     {
-        {"Healing Potion", () => { InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new HealingPotion(), 1); }},
-        {"Revive Potion", () => { InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new RevivePotion(), 1); }},
-        {"Spirit Potion", () => { InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new SpiritPotion(), 1); }}
+        {"Healing Potion", () => { InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new HealingPotion(), 1); }},
+        {"Revive Potion", () => { InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new RevivePotion(), 1); }},
+        {"Spirit Potion", () => { InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new SpiritPotion(), 1); }}
     };
 
     public static void GiveReward(string reward, int count)
@@ -29,7 +29,7 @@ public class SideQuestSelectionButton : ChapterSelectionButton
             RewardDelegates[reward]();
         }
 
-        InstancedMonoBehaviour<NewInventory>.Instance.SaveLevelData();
+        InstancedMonoBehaviour<PlayerInventory>.Instance.SaveLevelData();
         P31Prefs.synchronize();
     }
 

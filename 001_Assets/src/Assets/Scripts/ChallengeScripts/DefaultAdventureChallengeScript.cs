@@ -55,8 +55,8 @@ public class DefaultAdventureChallengeScript : ChallengeScript
         }
         else
         {
-            InstancedMonoBehaviour<NewInventory>.Instance.RemovedUsedEquippedItems();
-            InstancedMonoBehaviour<NewInventory>.Instance.SavedSpirit = InstancedMonoBehaviour<NewInventory>.Instance.CurrentSpirit;
+            InstancedMonoBehaviour<PlayerInventory>.Instance.RemovedUsedEquippedItems();
+            InstancedMonoBehaviour<PlayerInventory>.Instance.SavedSpirit = InstancedMonoBehaviour<PlayerInventory>.Instance.CurrentSpirit;
         }
     }
 

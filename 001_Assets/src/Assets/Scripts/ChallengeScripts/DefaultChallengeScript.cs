@@ -39,8 +39,8 @@ MetricData.ChallengeOutcome.Send(Challenge, outcome);
         }
         else
         {
-            InstancedMonoBehaviour<NewInventory>.Instance.SavedSpirit = InstancedMonoBehaviour<NewInventory>.Instance.CurrentSpirit;
-            InstancedMonoBehaviour<NewInventory>.Instance.RemovedUsedEquippedItems();
+            InstancedMonoBehaviour<PlayerInventory>.Instance.SavedSpirit = InstancedMonoBehaviour<PlayerInventory>.Instance.CurrentSpirit;
+            InstancedMonoBehaviour<PlayerInventory>.Instance.RemovedUsedEquippedItems();
         }
     }
 

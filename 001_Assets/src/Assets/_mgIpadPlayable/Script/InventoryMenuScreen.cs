@@ -174,7 +174,7 @@ public class InventoryMenuScreen : InstancedMonoBehaviour<InventoryMenuScreen>
 	{
 		
 		for(int i = 0; i < 3; i++)
-			if(NewInventory.Instance.EquippedItems[i] == null)
+			if(PlayerInventory.Instance.EquippedItems[i] == null)
 					return false;
 		
 		return true;

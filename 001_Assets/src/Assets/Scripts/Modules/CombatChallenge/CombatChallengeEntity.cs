@@ -266,7 +266,7 @@ public class CombatChallengeEntity : MonoBehaviour {
         PlayHitSound();
 
         int spiritLoss = 1;
-        NewInventory.Instance.GainSpirit( spiritLoss );
+        PlayerInventory.Instance.GainSpirit( spiritLoss );
 
         if ( IsStunned ) {
             StunEnded( true );

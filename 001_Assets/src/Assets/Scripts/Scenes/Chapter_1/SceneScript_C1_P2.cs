@@ -50,7 +50,7 @@ public class SceneScript_C1_P2 : LevelScript
 		EventMessageSystem.MessageEventEventTriggerClicked.RegisterHandler(HandleEventClick);
 		InstancedMonoBehaviour<ComicInputHandler>.Instance.MovingFromWaypoint += Instance_MovingFromWaypoint;
 		InstancedMonoBehaviour<ComicInputHandler>.Instance.ArrivedAtWaypoint += Instance_ArrivedAtWaypoint;
-		InstancedMonoBehaviour<NewInventory>.Instance.SendInventoryDataToGUI();
+		InstancedMonoBehaviour<PlayerInventory>.Instance.SendInventoryDataToGUI();
 		LoadLevelData();
 	}
 

@@ -43,17 +43,17 @@ public class SceneScript_C1_P1 : LevelScript
     {
         GC.Collect();
 
-        InstancedMonoBehaviour<NewInventory>.Instance.LoadLevelData();
+        InstancedMonoBehaviour<PlayerInventory>.Instance.LoadLevelData();
 
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new HealingPotion(), 4);
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new RevivePotion(), 4);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new HealingPotion(), 4);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new RevivePotion(), 4);
 
-        InstancedMonoBehaviour<NewInventory>.Instance.TryEquipItem(InstancedMonoBehaviour<NewInventory>.Instance.Items[0]);
-        InstancedMonoBehaviour<NewInventory>.Instance.TryEquipItem(InstancedMonoBehaviour<NewInventory>.Instance.Items[0]);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.TryEquipItem(InstancedMonoBehaviour<PlayerInventory>.Instance.Items[0]);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.TryEquipItem(InstancedMonoBehaviour<PlayerInventory>.Instance.Items[0]);
 
-        InstancedMonoBehaviour<NewInventory>.Instance.TryEquipItem(InstancedMonoBehaviour<NewInventory>.Instance.Items[1]);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.TryEquipItem(InstancedMonoBehaviour<PlayerInventory>.Instance.Items[1]);
 
-        InstancedMonoBehaviour<NewInventory>.Instance.SendInventoryDataToGUI();
+        InstancedMonoBehaviour<PlayerInventory>.Instance.SendInventoryDataToGUI();
 
         InstancedMonoBehaviour<ComicInputHandler>.Instance.Lock(ComicInputHandler.LockType.ADVENTURE);
         InstancedMonoBehaviour<ComicInputHandler>.Instance.MovingFromWaypoint += Instance_MovingFromWaypoint;
@@ -83,7 +83,7 @@ public class SceneScript_C1_P1 : LevelScript
                     InstancedMonoBehaviour<ComicInputHandler>.Instance.AdventureMoveToPoint("Waypoint_Adv_Right0");
                     InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayRandomClip("adv_mode_panel_slide_forward", "adv_mode_panel_slide_back");
                 }
-                else if (InstancedMonoBehaviour<NewInventory>.Instance.HasQuestItem("Key") || LevelScript.TriggerCheating)
+                else if (InstancedMonoBehaviour<PlayerInventory>.Instance.HasQuestItem("Key") || LevelScript.TriggerCheating)
                 {
                     HasUnlockedDoor = true;
                     GameObject.Find("/Challenges/Adventure/Adventure01_Ext_First_Challenge/Doorway").SendMessage("Open", SendMessageOptions.DontRequireReceiver);

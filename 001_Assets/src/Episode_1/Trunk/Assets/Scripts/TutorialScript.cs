@@ -37,14 +37,14 @@ public class TutorialScript : LevelScript {
         EventMessageSystem.MessageEventEventCustomEvent.RegisterHandler("Comic:ArrivedAtWaypoint", ArrivedAtWaypoint);
 
         UpdateComicTaltarenStats();
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new HealingPotion(), 1);
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new HealingPotion(), 1);
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new RevivePotion(), 1);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new HealingPotion(), 1);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new HealingPotion(), 1);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new RevivePotion(), 1);
 
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new HealingPotion(), 1);
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new HealingPotion(), 1);
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new RevivePotion(), 1);
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(new RevivePotion(), 1);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new HealingPotion(), 1);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new HealingPotion(), 1);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new RevivePotion(), 1);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(new RevivePotion(), 1);
 
         MetricData.Initialize();
         MetricData.StartedGame.Send();
@@ -374,7 +374,7 @@ public class TutorialScript : LevelScript {
                 break;
             case "Door01":
                 {
-                    if (InstancedMonoBehaviour<NewInventory>.Instance.HasQuestItem("Key") || TriggerCheating)
+                    if (InstancedMonoBehaviour<PlayerInventory>.Instance.HasQuestItem("Key") || TriggerCheating)
                     {
                         if(KeypadUsed == false)
                         {
@@ -391,7 +391,7 @@ public class TutorialScript : LevelScript {
                     {
                         AdventureCameraMove("Page12_Adventure_Computer_First");
                     }
-                    else if (InstancedMonoBehaviour<NewInventory>.Instance.HasQuestItem("Key"))
+                    else if (InstancedMonoBehaviour<PlayerInventory>.Instance.HasQuestItem("Key"))
                     {
                         InstancedMonoBehaviour<DialogSystem>.Instance.StartDialogTree(Dialogs.Door01WithKey);
                     }
@@ -407,7 +407,7 @@ public class TutorialScript : LevelScript {
                 break;
             case "Door01_Keypad":
                 {
-                    if (InstancedMonoBehaviour<NewInventory>.Instance.HasQuestItem("Key") || TriggerCheating)
+                    if (InstancedMonoBehaviour<PlayerInventory>.Instance.HasQuestItem("Key") || TriggerCheating)
                     {
                         if (KeypadUsed == false)
                         {
@@ -482,7 +482,7 @@ public class TutorialScript : LevelScript {
     IEnumerator GiveItem(float delay, Item item)
     {
         yield return new WaitForSeconds(delay);
-        InstancedMonoBehaviour<NewInventory>.Instance.AddItem(item, 1);
+        InstancedMonoBehaviour<PlayerInventory>.Instance.AddItem(item, 1);
     }
 
     void Page8_Fight()

@@ -491,8 +491,8 @@ public class UpdatedCombatChallenge : Challenge {
         }
         var context = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(id).GetContext(caster);
         var ability = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(context.SpellId);
-        if (InstancedMonoBehaviour<NewInventory>.Instance) {
-            if (ability.spiritCost > InstancedMonoBehaviour<NewInventory>.Instance.CurrentSpirit) {
+        if (InstancedMonoBehaviour<PlayerInventory>.Instance) {
+            if (ability.spiritCost > InstancedMonoBehaviour<PlayerInventory>.Instance.CurrentSpirit) {
                 return;
             }
         }
