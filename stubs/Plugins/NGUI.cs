@@ -172,56 +172,36 @@ public class UIButton : UIButtonColor
 {
 }
 
-// A click flips the value, makes this toggle UIToggle.current and sends functionName to eventReceiver
-// (the inspector wiring of NGUI's onChange, done the NGUI 2 UICheckbox way). current stays set after the
-// notification, so a handler on the clicked object itself (added after the toggle) reads it too.
+// A click flips the value and makes this toggle UIToggle.current, which the handlers of the same click
+// on the object (added after the toggle, as NGUI's inspector wiring runs after it) read.
 public class UIToggle : UIWidgetContainer
 {
 	public static UIToggle current;
 
-	public GameObject eventReceiver;
-	public string functionName = "OnActivate";
-
-	[SerializeField] private bool mValue;
-	private bool mNotifying;
-
-	public bool value
-	{
-		get { return mValue; }
-		set
-		{
-			if (mValue == value)
-			{
-				return;
-			}
-			mValue = value;
-			Notify();
-		}
-	}
+	public bool value;
 
 	private void OnClick()
 	{
-		if (!enabled || mNotifying)
+		if (enabled)
 		{
-			return;
+			value = !value;
+			current = this;
 		}
-		value = !value;
 	}
+}
 
-	private void Notify()
+// NGUI's inspector wiring of a button: a click sends functionName to target (default: this object),
+// with the clicked object as the argument.
+public class UIButtonMessage : MonoBehaviour
+{
+	public GameObject target;
+	public string functionName;
+
+	private void OnClick()
 	{
-		current = this;
-		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+		if (enabled && !string.IsNullOrEmpty(functionName))
 		{
-			mNotifying = true;
-			try
-			{
-				eventReceiver.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
-			}
-			finally
-			{
-				mNotifying = false;
-			}
+			(target != null ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
