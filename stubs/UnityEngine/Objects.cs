@@ -111,9 +111,13 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        // As in Unity, the array is of the asked type, so callers may cast it.
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Engine.FindObjects(type).ToArray();
+            Object[] found = Engine.FindObjects(type).ToArray();
+            var typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
