@@ -130,13 +130,10 @@ public static class GoogleIAB
 	// Google Play billing response code "user canceled": the purchase was not paid.
 	private const int ResponseUserCanceled = 1;
 
-	// True once init has run.
-	public static bool billingReady { get; private set; }
 
 	public static void init(string publicKey)
 	{
 		Debug.Log("GoogleIAB: init");
-		billingReady = true;
 		GoogleIABManager.billingSupported();
 	}
 

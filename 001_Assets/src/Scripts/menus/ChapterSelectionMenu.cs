@@ -44,7 +44,36 @@ public class ChapterSelectionMenu : InstancedMonoBehaviour<ChapterSelectionMenu>
 	
 	IEnumerator SideQuestCompleted(int[] i)
 	{
-		yield break;
+		// i: the side quest's id and whether each of its three objectives was completed
+		SideQuests();
+		
+		var quest = System.Array.Find((SideQuestSelectionButton[])FindObjectsOfType(typeof(SideQuestSelectionButton)), x => x.Id == i[0]);
+		
+		if (quest != null)
+		{
+			SelectSideQuest(quest.gameObject, false);
+			
+			PlayerInventory.Instance.LoadLevelData();
+			
+			for (int o = 0; o < 3; o++)
+			{
+				if (i[o + 1] == 0) continue;
+				
+				yield return new WaitForSeconds(1f);
+				
+				quest.Star[o].color = Color.white;
+				quest.GiveRewards(o);
+			}
+		}
+		
+		var saved = new List<int>(PlayerPrefsX.GetIntArray("CompletedSideQuestData"));
+		saved.AddRange(i);
+		PlayerPrefsX.SetIntArray("CompletedSideQuestData", saved.ToArray());
+		CompletedSideQuestData.LoadData();
+		
+		P31Prefs.synchronize();
+		
+		UpdateGUI();
 	}
 	
 	void LoadChapter(GameObject button)
@@ -132,6 +161,14 @@ public class ChapterSelectionMenu : InstancedMonoBehaviour<ChapterSelectionMenu>
 	
 	void SelectSideQuest(GameObject button, bool colorCompletedObjectives)
 	{
+		SelectedSideQuest = button.GetComponent<SideQuestSelectionButton>();
+		
+		SideQuestDescriptionLabel.text = SelectedSideQuest.Description;
+		
+		if (colorCompletedObjectives)
+		{
+			UpdateGUI();
+		}
 	}
 	
 	void UpdateGUI()
