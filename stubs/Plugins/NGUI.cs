@@ -170,6 +170,65 @@ public class UIButtonColor : UIWidgetContainer
 
 public class UIButton : UIButtonColor
 {
+	// The inspector's On Click list, run when the enabled button is clicked.
+	public System.Collections.Generic.List<EventDelegate> onClick = new System.Collections.Generic.List<EventDelegate>();
+
+	private void OnClick()
+	{
+		if (isEnabled)
+		{
+			EventDelegate.Execute(onClick);
+		}
+	}
+}
+
+// NGUI's inspector call: a method of a target with the parameter values set in the inspector.
+public class EventDelegate
+{
+	public class Parameter
+	{
+		public object value;
+	}
+
+	public MonoBehaviour target;
+	public string methodName;
+	public Parameter[] parameters;
+
+	public EventDelegate(MonoBehaviour target, string methodName)
+	{
+		this.target = target;
+		this.methodName = methodName;
+		parameters = new Parameter[Method.GetParameters().Length];
+		for (int i = 0; i < parameters.Length; i++)
+		{
+			parameters[i] = new Parameter();
+		}
+	}
+
+	private System.Reflection.MethodInfo Method
+	{
+		get { return target.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic); }
+	}
+
+	public void Execute()
+	{
+		try
+		{
+			Method.Invoke(target, Array.ConvertAll(parameters, p => p.value));
+		}
+		catch (System.Reflection.TargetInvocationException e)
+		{
+			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+	}
+
+	public static void Execute(System.Collections.Generic.List<EventDelegate> list)
+	{
+		foreach (EventDelegate del in list.ToArray())
+		{
+			del.Execute();
+		}
+	}
 }
 
 // A click flips the value and makes this toggle UIToggle.current, which the handlers of the same click

@@ -1,16 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// A tab of the team menu showing one character (NewStatusScreen, NewTraitsScreen).
+/// A tab of the team menu showing one character (NewStatusScreen, NewTraitsScreen): shown while its tab
+/// is the active one (TeamMenuScreen reads the tab's activeSelf).
 /// </summary>
 public class NewMenuScreen : MonoBehaviour
 {
-    public PlayerCharacter Character;
-
     public virtual void Display(PlayerCharacter character)
     {
         gameObject.SetActive(true);
-        Character = character;
     }
 
     public virtual void Hide()

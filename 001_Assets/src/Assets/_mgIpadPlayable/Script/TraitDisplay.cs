@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One line of the traits screen: a trait's icon, name and share of the character's trait points.
+/// One line of the traits screen: a trait's icon, name and share of the character's trait points
+/// (as StatsSubMenuTraits.SetTraitIcon does for the old stats menu: a trait without icon shows nothing).
 /// </summary>
 public class TraitDisplay : MonoBehaviour
 {
@@ -11,19 +12,22 @@ public class TraitDisplay : MonoBehaviour
 
     public void SetTrait(Trait trait, int percent)
     {
-        if (Icon)
-        {
-            Icon.spriteName = trait.PortraitString;
-        }
+        string spriteName = trait.PortraitString;
 
-        if (NameLabel)
+        if (spriteName == string.Empty)
         {
+            Icon.enabled = false;
+            NameLabel.enabled = false;
+            PercentLabel.enabled = false;
+        }
+        else
+        {
+            Icon.spriteName = spriteName;
             NameLabel.text = trait.LocalizedName();
-        }
-
-        if (PercentLabel)
-        {
             PercentLabel.text = percent + "%";
+            Icon.enabled = true;
+            NameLabel.enabled = true;
+            PercentLabel.enabled = true;
         }
     }
 }
