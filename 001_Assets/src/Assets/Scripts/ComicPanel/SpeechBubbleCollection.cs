@@ -72,11 +72,18 @@ public class SpeechBubbleCollection : MonoBehaviour
             bubble.Collection = this;
         }
         TapIndex = -1;
+        EventMessageSystem.MessageEventEventCustomEvent.RegisterHandler("Comic:ArrivedAtWaypoint", ArrivedAtWaypoint);
     }
 
     public void ArrivedAtWaypoint(object[] data)
     {
+        if ((ComicWaypoint)data[0] != SpeechBubbleWaypoint)
+        {
+            return;
+        }
         Active = true;
+        NewComicInputHandler.Instance.SpeechBubbleLock = true;
+        ShowBubbles(b => b.IsFirst);
         EventMessageSystem.MessageEventEventCustomEvent.UnregisterHandler("Comic:ArrivedAtWaypoint", ArrivedAtWaypoint);
     }
 
@@ -85,6 +92,36 @@ public class SpeechBubbleCollection : MonoBehaviour
         if (!Active)
         {
             return;
+        }
+
+        // a tap finishes the bubbles being typed, else shows the next tap index's bubbles, else ends the panel
+        if (!Input.GetMouseButtonDown(0))
+        {
+            return;
+        }
+        List<SpeechBubbleScript> typing = SpeechBubbles.FindAll(b => b.Started && !b.IsFinished);
+        List<SpeechBubbleScript> waiting = SpeechBubbles.FindAll(b => !b.Started);
+        if (typing.Count > 0)
+        {
+            typing.ForEach(b => b.Finish());
+        }
+        else if (waiting.Count > 0)
+        {
+            waiting.Sort((a, b) => a.TapIndex.CompareTo(b.TapIndex));
+            TapIndex = waiting[0].TapIndex;
+            ShowBubbles(b => !b.Started && b.TapIndex == TapIndex);
+        }
+        else
+        {
+            DisplayAndFinishAll();
+        }
+    }
+
+    void ShowBubbles(System.Predicate<SpeechBubbleScript> which)
+    {
+        foreach (var bubble in SpeechBubbles.FindAll(which))
+        {
+            bubble.StartCoroutine(bubble.ActivateSpeechBubble());
         }
     }
 

@@ -1,11 +1,26 @@
+using System.Collections.Generic;
+
 /// <summary>
-/// The journal's texts by id. For now every text is its id.
+/// The journal's texts by id, from the game's one language file (see LocalizationData), in the
+/// language loaded by name.
 /// </summary>
 public class LocalizationManager
 {
     public static LocalizationManager Instance;
 
-    public string Language = "English";
+    private static readonly Dictionary<string, string> LanguageCodes = new Dictionary<string, string>
+    {
+        { "English", "ENG" },
+        { "German", "GER" },
+        { "Spanish", "SPA" },
+        { "Italian", "ITA" },
+        { "French", "FR" },
+    };
+
+    /// <summary>
+    /// Language code of the texts.
+    /// </summary>
+    public string Language = "ENG";
 
     public LocalizationManager()
     {
@@ -14,11 +29,12 @@ public class LocalizationManager
 
     public void LoadLanguage(string language)
     {
-        Language = language;
+        string code;
+        Language = LanguageCodes.TryGetValue(language, out code) ? code : language;
     }
 
     public string GetText(string id)
     {
-        return id;
+        return LocalizationData.GetText(id, 0, Language);
     }
 }

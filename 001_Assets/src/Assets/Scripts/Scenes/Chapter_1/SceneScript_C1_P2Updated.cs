@@ -245,6 +245,7 @@ public class SceneScript_C1_P2Updated : LevelScript
 
 			LearnedShieldPanel.SetActive(true);
 		}
+		e.Finish();
 	}
 
 	 void LearnSword()

@@ -58,7 +58,21 @@ public class NewPageSwipe : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
-
+        NewComicInputHandler comic = this.ComicInputHandler.GetComponent<NewComicInputHandler>();
+        if ( Input.GetMouseButtonDown(0) ) {
+            this.startedSwipePoint = Input.mousePosition;
+        }
+        if ( !Input.GetMouseButtonUp(0) || UICamera.hoveredObject != null || comic.IsMovementLocked ) {
+            return;
+        }
+        // a swipe down goes back a page, a tap or a swipe up goes on, never past either end
+        if ( this.startedSwipePoint.y - Input.mousePosition.y >= 40 ) {
+            if ( comic.CurrentWaypoint.Previous != null ) {
+                comic.MoveToPrevious();
+            }
+        } else if ( comic.CurrentWaypoint.Next != null ) {
+            comic.MoveToNext();
+        }
     }
 
     // Function to clamp the camera movement and set whether the camera is on a waypoint
