@@ -186,8 +186,12 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
             Instance.AdventureModeChallengeBorder.SetActive(true);
         }, 1f);
 
-        to.OnFinished += (challenge, outcome) =>
+        ChallengeFinishedDelegate finished = null;
+        finished = (challenge, outcome) =>
         {
+            if (outcome != ChallengeOutcome.PLAYER_LOSS)
+                challenge.OnFinished -= finished;
+
             Instance.AdventureModeChallengeBlackout.FadeIn(delegate
             {
                 var temp = outcomeHandler;
@@ -206,6 +210,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
                     temp(challenge, outcome);
             }, 1f);
         };
+        to.OnFinished += finished;
     }
 
     public static void StartAdventureToChallenge(Adventure from, Challenge to, ChallengeFinishedDelegate onFinished=null, params string[] objectsToDisableOnFinished)

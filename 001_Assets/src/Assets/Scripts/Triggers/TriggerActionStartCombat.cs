@@ -52,12 +52,14 @@ public class TriggerActionStartCombat : GenericTriggerAction
 
     public override void DoAction(TriggerBase b)
     {
+        ChallengeToStart.StartedFromAdventure = FromAdventure;
         LevelScript.StartNewAdventureChallenge(ChallengeToStart, (challenge, outcome) =>
         {
             if(outcome != ChallengeOutcome.PLAYER_LOSS)
             {
                 DisableOnSuccess.SetActive(false);
             }
+            ReportFinished(challenge, outcome);
         });
 
         b.Use();
