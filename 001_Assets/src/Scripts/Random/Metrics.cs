@@ -98,7 +98,7 @@ public class MetricData
         hasBeenSent = true;
 
         string url = "http://metrics.example/pages/data_handler.php?"
-            + AddData("uid", Uid.ToString()) + AddData("new_game", BoolToNum(true)) + AddData("check_name", " ") + AddData("check_desc", " ") + AddData("inv", " ");
+            + AddData("uid", Uid.ToString()) + AddData("new_game", BoolToNum(newGame)) + AddData("check_name", checkpointName) + AddData("check_desc", checkpointDesc) + AddData("inv", " ");
 
         Debug.Log("URL : " + url);
 

@@ -327,7 +327,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
     {
         LoadCharacterData();
 
-        Debug.LogWarning("Journal needs to lead here");
+        Journal.Instance.LoadLevelData();
 
         PlayerInventory.Instance.LoadLevelData();
 
@@ -346,7 +346,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
         PlayerInventory.Instance.SaveLevelData();
 
-        Debug.LogWarning("Journal needs to save here");
+        Journal.Instance.SaveLevelData();
 
         var sos = FindObjectOfType(typeof(SavedObjectsState)) as SavedObjectsState;
         if (sos)

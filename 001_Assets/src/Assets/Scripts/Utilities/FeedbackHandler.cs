@@ -6,6 +6,7 @@ public class FeedbackHandler {
     public static void SendFeedback(string rating, string tablet, string phone, string desktop, string steam, string price, string comment)
     {
         Debug.Log("Sending feedback data");
+        LAHelpers.Runner.StartCoroutine(SendFeedbackToServer(rating, tablet, phone, desktop, steam, price, comment));
     }
 
     static IEnumerator SendFeedbackToServer(string rating, string tablet, string phone, string desktop, string steam, string price, string comment)
@@ -33,6 +34,6 @@ public class FeedbackHandler {
 
     static string AddData(string name, string value)
     {
-        return "&" + name + "=" + value;
+        return "&" + name + "=" + System.Uri.EscapeDataString(value);
     }
 }

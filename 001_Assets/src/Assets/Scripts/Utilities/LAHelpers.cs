@@ -42,7 +42,7 @@ public static class LAHelpers
         }
     }
 
-    private static MonoBehaviour Runner
+    public static MonoBehaviour Runner
     {
         get
         {

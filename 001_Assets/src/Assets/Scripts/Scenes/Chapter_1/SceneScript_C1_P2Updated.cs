@@ -309,7 +309,7 @@ public class SceneScript_C1_P2Updated : LevelScript
 		this.SaveLevelData();
 		P31Prefs.setInt("STAGE_" + ChapterSelectionMenuHandler.Chapters.ONE, 4);
 		P31Prefs.setInt("CompletedChapter", 1);
-		Application.LoadLevel("ChapterSelectionMenu");
+		Application.LoadLevel("mgIpadPlayable_ChapterSelection");
 	}
 
 	void LeaveThroughGrate(DialogSystem t)

@@ -164,7 +164,7 @@ public class PlayerCharacter : MonoBehaviour
 			AdditionalAbilities.Add(abil);
 		}
 		
-		Level = tempLevel;
+		LevelUp(tempLevel);
 		currentXp = tempXP;
 	}
 	
