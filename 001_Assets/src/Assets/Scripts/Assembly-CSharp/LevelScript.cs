@@ -332,7 +332,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
     {
         LoadCharacterData();
 
-        Debug.LogWarning("Journal needs to lead here");
+        Journal.Instance.LoadLevelData();
 
         PlayerInventory.Instance.LoadLevelData();
 
@@ -351,7 +351,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
         PlayerInventory.Instance.SaveLevelData();
 
-        Debug.LogWarning("Journal needs to save here");
+        Journal.Instance.SaveLevelData();
 
         var sos = FindObjectOfType(typeof(SavedObjectsState)) as SavedObjectsState;
         if (sos)
