@@ -207,7 +207,7 @@ public class ProgressTests : GameTest
         Engine.Run(1f);
 
         Assert.Equal(stage, P31Prefs.getInt("STAGE_ONE"));
-        var menu = Make("ChapterSelection").AddComponent<ChapterSelectionMenuHandler>();
+        var menu = new GameObject("ChapterSelection").AddComponent<ChapterSelectionMenuHandler>();
         Assert.Equal(menu.GetScene(ChapterSelectionMenuHandler.Chapters.ONE), Engine.LevelRequests.Single());
         Assert.False(GameMenu.Instance.ButtonsDisplayed);
         Assert.Empty(Engine.Exceptions);
