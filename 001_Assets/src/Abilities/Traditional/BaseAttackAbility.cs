@@ -94,7 +94,7 @@ public class BaseAttackAbility : MeleeAbility {
 
         // reset back to idle
         caster.Animation[attackAnim].speed = defending ? 0.05f : 1f;
-        caster.PlayIdleAnimation(crossFade: 0.1f);
+        caster.PlayIdleAnimation(queue: true, crossFade: 0.1f);
 
         float totalAnimationTime = caster.Animation[attackAnim].length;
 

@@ -282,7 +282,7 @@ public class SceneScript_C1_P2Updated : LevelScript
 			GameObject.Find("BlobManFleeComicEvent").GetComponent<ComicPanelEventCollection>().Create();
 		}
 
-		handler.HandleOutcome(handler.Outcome);
+		handler.HandleOutcome(handler.Outcome, false);
 	}
 
 	void LoadPart2_2()

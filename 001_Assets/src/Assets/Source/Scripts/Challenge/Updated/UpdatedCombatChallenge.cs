@@ -91,6 +91,8 @@ public class UpdatedCombatChallenge : Challenge {
             InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").FadeToClip(ChallengeSoundtrack, 0.1f, 0);
         }
         IsRestartPlay = isRestart;
+        hasEnded = false;
+        IsStartedFinished = false;
         InstancedMonoBehaviour<ComicInputHandler>.Instance.Lock(ComicInputHandler.LockType.ALL);
         IsPlayerTurn = true;
         if (StartedFromAdventure != null) {
