@@ -10,12 +10,6 @@ public class AdventureEntityPather : MonoBehaviour
     public List<Transform> Path = new List<Transform>();
     public float Speed = 2f;
 
-    public Animation Animation;
-    public string RunAnimation = "Run";
-    public string IdleAnimation = "Idle";
-
-    public bool IsPathing;
-
     public void StartPathing()
     {
         StopAllCoroutines();
@@ -24,23 +18,9 @@ public class AdventureEntityPather : MonoBehaviour
 
     private IEnumerator Pathing()
     {
-        IsPathing = true;
-        if (Animation)
-        {
-            Animation.CrossFade(RunAnimation, 0.1f);
-        }
-
         foreach (Transform point in Path)
         {
-            if (point == null)
-            {
-                continue;
-            }
-
-            if (point.position != transform.position)
-            {
-                transform.LookAt(point.position);
-            }
+            transform.LookAt(point.position);
 
             while (Vector3.Distance(transform.position, point.position) > 0.01f)
             {
@@ -48,11 +28,5 @@ public class AdventureEntityPather : MonoBehaviour
                 yield return null;
             }
         }
-
-        if (Animation)
-        {
-            Animation.CrossFade(IdleAnimation, 0.1f);
-        }
-        IsPathing = false;
     }
 }
