@@ -110,9 +110,7 @@ public class AdventureTests : GameTest
         inventory = ui.AddComponent<PlayerInventory>();
         inventory.questItems = new List<NamedQuestItem>();
         ui.AddComponent<ChallengeObserver>();
-        var journal = Child<Journal>("Journal", ui);
-        journal.maxEntries = 0;
-        journal.entryText = Child<UILabel>("EntryText", ui);
+        LevelJournal();
         var sound = ui.AddComponent<SoundManager>();
         sound.managers = new List<SoundClipManager>();
         sound.Clips = new List<AudioClip>();

@@ -145,6 +145,7 @@ public class ComicTests : GameTest
 
     private T Level<T>() where T : LevelScript
     {
+        LevelJournal();
         return Go("Level").AddComponent<T>();
     }
 

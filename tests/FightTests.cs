@@ -231,6 +231,7 @@ public class FightTests : GameTest
         UIButtonMessage retry = f.RetryButton.AddComponent<UIButtonMessage>();
         retry.target = f.Level.gameObject;
         retry.functionName = "ReplayButtonClicked";
+        LevelJournal();
 
         if (setup != null)
             setup(f);

@@ -12,6 +12,7 @@ public abstract class GameTest : IDisposable
     {
         Engine.Reset();
         Engine.EchoLog = false;
+        Journal.Instance = null;
     }
 
     public virtual void Dispose()
@@ -26,6 +27,17 @@ public abstract class GameTest : IDisposable
         if (parent != null)
             go.transform.parent = parent;
         return go;
+    }
+
+    // The journal every level holds, awake before the level script loads and saves it with the level's progress.
+    protected static Journal LevelJournal()
+    {
+        GameObject go = Make("Journal");
+        var journal = go.AddComponent<Journal>();
+        journal.maxEntries = 0;
+        journal.entryText = go.AddComponent<UILabel>();
+        go.SetActive(true);
+        return journal;
     }
 
     // The party as the scenes hold it: Taltaren and Tlob on the PlayerTeam object.

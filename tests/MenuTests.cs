@@ -628,6 +628,7 @@ public class MenuTests : GameTest
         Level();
         Tutorials();
         Make("Observer").AddComponent<ChallengeObserver>().gameObject.SetActive(true);
+        LevelJournal();
         GameObject go = Make("Level");
         var level = go.AddComponent<SceneScript_C1_P1Updated>();
         level.ThirdChallenge = Make("Challenge3").AddComponent<Challenge>();
