@@ -38,11 +38,6 @@ namespace UnityEngine
             set { aspectOverride = value; }
         }
 
-        public void ResetAspect()
-        {
-            aspectOverride = null;
-        }
-
         public Matrix4x4 projectionMatrix
         {
             get
@@ -197,7 +192,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 inertiaTensor = Vector3.one;
-        public Vector3 velocity;
     }
 
     public enum PlayMode
@@ -280,11 +274,6 @@ namespace UnityEngine
         public bool isPlaying
         {
             get { return states.Any(s => s.enabled); }
-        }
-
-        public int GetClipCount()
-        {
-            return states.Count;
         }
 
         public void AddClip(AnimationClip clip, string newName)
@@ -420,10 +409,6 @@ namespace UnityEngine
                 s.time = 0;
         }
 
-        public void Sample()
-        {
-        }
-
         internal override void Tick(float dt)
         {
             foreach (AnimationState s in states.Where(s => s.enabled).ToArray())
@@ -503,11 +488,6 @@ namespace UnityEngine
         {
             playing = false;
             time = 0;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayClipAtPoint(clip, transform.position, volume);
         }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)

@@ -204,11 +204,6 @@ namespace UnityEngine
             Engine.ActiveChanged(this, was);
         }
 
-        public bool CompareTag(string t)
-        {
-            return objectTag == t;
-        }
-
         internal void Attach(Component c)
         {
             c.gameObject = this;
@@ -314,11 +309,6 @@ namespace UnityEngine
             return Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         // Unity 4 shortcut properties
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
@@ -349,7 +339,6 @@ namespace UnityEngine
             set { gameObject.tag = value; }
         }
 
-        public bool CompareTag(string t) { return gameObject.CompareTag(t); }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
@@ -394,11 +383,6 @@ namespace UnityEngine
                 enabledFlag = value;
                 Engine.EnabledChanged(this);
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledFlag && gameObject.activeInHierarchy; }
         }
 
         // Per-frame work of engine components (animation, audio), run by the frame loop.
@@ -460,11 +444,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             Engine.StopCoroutines(this, c => true);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -553,11 +532,6 @@ namespace UnityEngine
             return worldToLocalMatrix.MultiplyPoint(p);
         }
 
-        public void Translate(Vector3 delta)
-        {
-            localPos = localPos + localRot * delta;
-        }
-
         public void Rotate(Vector3 axis, float angle)
         {
             localRot = localRot * Quaternion.AngleAxis(angle, axis);
@@ -616,14 +590,6 @@ namespace UnityEngine
         public Transform FindChild(string path)
         {
             return Find(path);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTransform)
-                if (t == p)
-                    return true;
-            return false;
         }
 
         public IEnumerator GetEnumerator()

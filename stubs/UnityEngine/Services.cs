@@ -60,24 +60,9 @@ namespace UnityEngine
             Write("Warning: " + message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            LogWarning(message);
-        }
-
         public static void LogError(object message)
         {
             Write("Error: " + message);
-        }
-
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
-        }
-
-        public static void LogException(Exception e)
-        {
-            LogError(e);
         }
 
         private static void Write(object message)
@@ -102,7 +87,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
-        public static int frameCount { get { return Engine.FrameCount; } }
 
         internal static void Advance(float dt)
         {
@@ -159,11 +143,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-
-        public static bool anyKeyDown
-        {
-            get { return down.Count > 0; }
-        }
 
         internal static void SetKey(KeyCode key, bool pressed)
         {
