@@ -8,18 +8,7 @@ public class iTween : MonoBehaviour
 	public enum EaseType
 	{
 		linear,
-		easeInQuad,
-		easeOutQuad,
-		easeInOutQuad,
-		easeInCubic,
-		easeOutCubic,
-		easeInOutCubic,
-		easeInSine,
-		easeOutSine,
-		easeInOutSine,
-		easeInExpo,
-		easeOutExpo,
-		easeInOutExpo
+		easeOutExpo
 	}
 
 	private enum Kind
@@ -125,10 +114,6 @@ public class iTween : MonoBehaviour
 		if (ease is EaseType easeType)
 		{
 			tween.mEase = easeType;
-		}
-		else if (ease is string easeName && Enum.TryParse(easeName, true, out EaseType parsed))
-		{
-			tween.mEase = parsed;
 		}
 		else if (kind == Kind.PunchPosition || kind == Kind.PunchScale)
 		{
@@ -263,39 +248,11 @@ public class iTween : MonoBehaviour
 
 	private static float Ease(EaseType ease, float t)
 	{
-		switch (ease)
+		if (ease == EaseType.easeOutExpo)
 		{
-			case EaseType.easeInQuad:
-				return t * t;
-			case EaseType.easeOutQuad:
-				return t * (2f - t);
-			case EaseType.easeInOutQuad:
-				return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-			case EaseType.easeInCubic:
-				return t * t * t;
-			case EaseType.easeOutCubic:
-				return 1f - (1f - t) * (1f - t) * (1f - t);
-			case EaseType.easeInOutCubic:
-				return t < 0.5f ? 4f * t * t * t : 1f - 4f * (1f - t) * (1f - t) * (1f - t);
-			case EaseType.easeInSine:
-				return 1f - MathF.Cos(t * MathF.PI / 2f);
-			case EaseType.easeOutSine:
-				return MathF.Sin(t * MathF.PI / 2f);
-			case EaseType.easeInOutSine:
-				return (1f - MathF.Cos(t * MathF.PI)) / 2f;
-			case EaseType.easeInExpo:
-				return t <= 0f ? 0f : MathF.Pow(2f, 10f * (t - 1f));
-			case EaseType.easeOutExpo:
-				return t >= 1f ? 1f : 1f - MathF.Pow(2f, -10f * t);
-			case EaseType.easeInOutExpo:
-				if (t <= 0f || t >= 1f)
-				{
-					return t <= 0f ? 0f : 1f;
-				}
-				return t < 0.5f ? MathF.Pow(2f, 20f * t - 10f) / 2f : (2f - MathF.Pow(2f, -20f * t + 10f)) / 2f;
-			default:
-				return t;
+			return t >= 1f ? 1f : 1f - MathF.Pow(2f, -10f * t);
 		}
+		return t;
 	}
 
 	private static float Number(Hashtable args, string key, float fallback)
