@@ -6,7 +6,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // Fights (J16-J18, J21-J23): Taltaren and Tlob against a slime in a comic panel, played by taps.
-public class FightTests : GameTest
+public partial class FightTests : GameTest
 {
     // The objects of a fight built by BuildFight.
     protected class Fight
@@ -101,7 +101,7 @@ public class FightTests : GameTest
     // camera, the abilities (ATTACK, DEFEND, TLOB_HEAL), the fight GUI (bars, tap circles, action wheel,
     // damage text, cleared screen, retry button), the party, inventory, sounds and a level script of type
     // TLevel. setup runs before the scene wakes, to change what a scene would hold.
-    protected static Fight BuildFight<TLevel>(Action<Fight> setup = null) where TLevel : LevelScript
+    protected static Fight BuildFight<TLevel>(Action<Fight> setup = null, Type challenge = null) where TLevel : LevelScript
     {
         var f = new Fight();
         Team();
@@ -121,7 +121,7 @@ public class FightTests : GameTest
         topLeft.EnemyHealthLock = Child("EnemyHealthLock", topLeft.gameObject);
 
         GameObject root = Child("Challenge01_Slime", scene, new Vector3(100, 0, 0));
-        f.Challenge = root.AddComponent<UpdatedCombatChallenge>();
+        f.Challenge = (UpdatedCombatChallenge)root.AddComponent(challenge ?? typeof(UpdatedCombatChallenge));
         f.Challenge.CanFlee = true;
         f.Challenge.ChallengeScripts = new List<ChallengeScript>();
         f.WinPanel = Child("WinPanel", scene);
@@ -162,6 +162,9 @@ public class FightTests : GameTest
 
         f.Inventory = Add<PlayerInventory>("PlayerInventory", scene);
         Add<ChallengeObserver>("ChallengeObserver", scene);
+        Journal journal = Add<Journal>("Journal", scene);
+        journal.maxEntries = 0;
+        journal.entryText = Add<UILabel>("EntryText", journal.gameObject);
         SoundManager sound = Add<SoundManager>("SoundManager", scene);
         sound.managers = new List<SoundClipManager>();
         sound.Clips = new List<AudioClip>();

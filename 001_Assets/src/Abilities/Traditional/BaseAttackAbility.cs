@@ -119,7 +119,7 @@ public class BaseAttackAbility : MeleeAbility {
                 tapResult = result;
 
                 if (result != TapCircleResult.FAILED) {
-                    if (caster.Name == "Shadow Boss" || caster.name == "Shadow Minion") {
+                    if (caster.Name == "Shadow Boss" || caster.Name == "Shadow Minion") {
                         HandleShadowBossStun(caster, target);
                     } else {
                         DamageTextHandler.Instance.DisplayText(caster, LocalizationData.GetData("Stunned") + " (2)", Color.green);

@@ -19,6 +19,7 @@ public class SceneScript_C1_10Challenges : SideQuestLevelScript
         PlayerInventory.Instance.LoadLevelData();
         PlayerInventory.Instance.SendInventoryDataToGUI();
         PlayerInventory.Instance.CurrentSpirit = SideQuestSpirit;
+        ChallengeObserver.Instance.ItemUsed += Observer_ItemUsed;
     }
 
     public int SideQuestSpirit;

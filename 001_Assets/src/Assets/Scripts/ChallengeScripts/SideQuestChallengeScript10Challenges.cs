@@ -8,7 +8,7 @@ public class SideQuestChallengeScript10Challenges : ChallengeScript
         if (outcome != ChallengeOutcome.PLAYER_LOSS)
         {
             LevelScript.GetScript<SceneScript_C1_10Challenges>().ChallengeFinished(this);
-            this.GetChallenge<CombatChallenge>().SaveCharacterStats();
+            CombatChallengeCharacterLoadSaveHelper.SaveCharacters(this.GetChallenge<UpdatedCombatChallenge>(), outcome);
 
         }
         else

@@ -578,6 +578,7 @@ public class UpdatedCombatChallenge : Challenge {
             var objCast = (ItemAbilityContext)obj;
             if (objCast.WasUsed) {
                 InstancedMonoBehaviour<PlayerInventory>.Instance.EquippedItemsUsed[objCast.ItemIndex] = true;
+                InstancedMonoBehaviour<ChallengeObserver>.Instance.OnItemUsed(this, objCast.Item);
             }
         }
         if (TeamUnitsLeft(true) <= 0) {

@@ -24,6 +24,7 @@ public class SpecialCombatChallenge_ShadowBoss : UpdatedCombatChallenge
             if (contxt.WasUsed)
             {
                 InstancedMonoBehaviour<PlayerInventory>.Instance.EquippedItemsUsed[contxt.ItemIndex] = true;
+                InstancedMonoBehaviour<ChallengeObserver>.Instance.OnItemUsed(this, contxt.Item);
             }
         }
 
