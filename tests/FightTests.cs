@@ -162,9 +162,6 @@ public partial class FightTests : GameTest
 
         f.Inventory = Add<PlayerInventory>("PlayerInventory", scene);
         Add<ChallengeObserver>("ChallengeObserver", scene);
-        Journal journal = Add<Journal>("Journal", scene);
-        journal.maxEntries = 0;
-        journal.entryText = Add<UILabel>("EntryText", journal.gameObject);
         SoundManager sound = Add<SoundManager>("SoundManager", scene);
         sound.managers = new List<SoundClipManager>();
         sound.Clips = new List<AudioClip>();
