@@ -529,13 +529,18 @@ public class MenuTests : GameTest
         Journal.Instance.UnlockEntries("shadow");
         TopMenuHandler.Instance.DisplayNewJournalEntryButton("shadow");
         Assert.True(badge.gameObject.activeSelf);
+        JournalEntry shadow = journal.FindEntryAnyCategory("shadow");
+        shadow.atlas = Make("Atlas").AddComponent<UIAtlas>();
+        shadow.picture = "pic_shadow";
 
         Engine.Tap(badge.gameObject);
-        JournalEntry shadow = journal.FindEntryAnyCategory("shadow");
         Assert.True(journal.JournalActive);
         Assert.True(shadow.Read);
         Assert.Equal(shadow.topicText, journal.entryTitle.text);
         Assert.Equal(LocalizationManager.Instance.GetText("Journal_shadowE"), journal.entryText.text);
+        Engine.Step();
+        Assert.True(journal.picture.gameObject.activeSelf);
+        Assert.Equal("pic_shadow", journal.picture.spriteName);
         Assert.False(badge.gameObject.activeSelf);
         Assert.False(top.TopMenuShown);
         Engine.Run(1f);

@@ -94,6 +94,8 @@ public class Journal : MonoBehaviour {
 	{
 		if(_entryImageNameHolder != String.Empty)
 		{
+			picture.spriteName = _entryImageNameHolder;
+			_entryImageNameHolder = string.Empty;
 		}
 	}
 	
