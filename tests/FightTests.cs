@@ -551,10 +551,14 @@ public partial class FightTests : GameTest
     [Fact]
     public void AfterALossTheRetryButtonRestartsTheFightWhichCanThenBeWon()
     {
+        DefaultChallengeScript script = null;
         Fight f = Begin(BuildFight<LevelScript>(x =>
         {
             x.Slime.MaxHealth = 30;
             x.Slime.EntityStats.Strength = 40;
+            script = x.Challenge.gameObject.AddComponent<DefaultChallengeScript>();    // as the scenes' fights hold
+            script.FadeToSong = string.Empty;
+            script.DisableMenu = false;
         }));
         Attack(f, false);
         Assert.Equal(30 - 17, f.Slime.Health);                 // a missed tap: no doubling
@@ -570,6 +574,7 @@ public partial class FightTests : GameTest
         Assert.Null(f.Level.ReplayButtonPressed);
         Assert.Equal(64, f.Taltaren.Health);
         Assert.Equal(30, f.Slime.Health);
+        Assert.Same(script, Assert.Single(f.Challenge.ChallengeScripts));  // the retry runs it once, not once per try
         Attack(f, true);
         Assert.False(f.Challenge.IsStarted);
         Assert.True(f.Challenge.HasBeenCompleted);

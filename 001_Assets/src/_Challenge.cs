@@ -71,6 +71,7 @@ public class Challenge : MonoBehaviour {
 			this.InternalStartChallenge(isRestart);
 			
 			// Grab all of the scripts that are on us and initialize it with this instance
+			this.ChallengeScripts.Clear();
 			foreach (ChallengeScript script in this.GetComponents<ChallengeScript>()) {
 				script.Initialize(this);
 				this.ChallengeScripts.Add(script);
@@ -97,6 +98,7 @@ public class Challenge : MonoBehaviour {
 		this.InternalStartChallenge(isRestart);
 		
 		// Grab all of the scripts that are on us and initialize it with this instance
+		this.ChallengeScripts.Clear();
 		foreach (ChallengeScript cs in this.GetComponents<ChallengeScript>()) {
 			cs.Initialize(this);
 			ChallengeScripts.Add(cs);
