@@ -189,6 +189,7 @@ public class PlayerInventory : InstancedMonoBehaviour<PlayerInventory>
 		{
 			EquippedItems[slot] = null;
 		}
+		RemoveItems();
 		SendInventoryDataToGUI();
 	}
 	
@@ -297,6 +298,9 @@ public class PlayerInventory : InstancedMonoBehaviour<PlayerInventory>
 			break;
 		case "SpiritPotion":
 			AddItem(new SpiritPotion(), amount);
+			break;
+		case "TeamHealPotion":
+			AddItem(new TeamHealPotion(), amount);
 			break;
 		default:
 			Debug.LogError("Type " + split[0] + " not supported by serialized string");

@@ -183,6 +183,7 @@ public class NewInventory : InstancedMonoBehaviour<NewInventory>
 		{
 			EquippedItems[slot] = null;
 		}
+		RemoveItems();
 		SendInventoryDataToGUI();
 	}
 	
@@ -287,6 +288,9 @@ public class NewInventory : InstancedMonoBehaviour<NewInventory>
 			break;
 		case "SpiritPotion":
 			AddItem(new SpiritPotion(), amount);
+			break;
+		case "TeamHealPotion":
+			AddItem(new TeamHealPotion(), amount);
 			break;
 		default:
 			Debug.LogError("Type " + split[0] + " not supported by serialized string");
