@@ -11,10 +11,13 @@ public class MultiTrackSoundClipMananger : SoundClipManager {
         AudioSource temp = CurrentMainSource;
         CurrentMainSource = SecondSource;
         SecondSource = temp;
+        ActiveSource = CurrentMainSource;
     }
 	
 	void Start()
     {
+        if (ActiveSource == null)
+            ActiveSource = GetComponent<AudioSource>();
         CurrentMainSource = ActiveSource;
         SoundClipMananger = InstancedMonoBehaviour<SoundManager>.Instance;
 	}
