@@ -3,6 +3,7 @@ public class OffsetUV : UnityEngine.MonoBehaviour
 {
     public UnityEngine.Vector2[] Speed;
     public string[] TextureName;
+    private UnityEngine.Vector2[] offset;
     public OffsetUV()
     {
     }
@@ -10,6 +11,7 @@ public class OffsetUV : UnityEngine.MonoBehaviour
     {
         int i;
         var v= new UnityEngine.Vector2(0.0f,0.0f);
+        offset=new UnityEngine.Vector2[Speed.Length];
         for (i=0;i<Speed.Length;i++)
         {
             renderer.sharedMaterial.SetTextureOffset(TextureName[i],v);
@@ -21,7 +23,7 @@ public class OffsetUV : UnityEngine.MonoBehaviour
         UnityEngine.Vector2 v;
         for (i=0;i<Speed.Length;i++)
         {
-            v=renderer.sharedMaterial.GetTextureOffset(TextureName[i]);
+            v=offset[i];
             v.x=v.x+Speed[i].x*UnityEngine.Time.deltaTime;
             v.y=v.y+Speed[i].y*UnityEngine.Time.deltaTime;
             if(v.x>1)
@@ -46,6 +48,7 @@ public class OffsetUV : UnityEngine.MonoBehaviour
                     v.y=v.y+1;
                 };
             };
+            offset[i]=v;
             renderer.sharedMaterial.SetTextureOffset(TextureName[i],v);
         };
     }

@@ -15,6 +15,7 @@ public class UIStarLabelGained : UIStarLabel
 			StarBackgrounds[i].spriteName = "empty";
 		}
 		value = Mathf.Clamp(value, 0, Stars.Count*5);
+		gained = Mathf.Min(gained, Stars.Count*5 - value);
 
         for (int j = 0; j < value; ++j)
 		{
