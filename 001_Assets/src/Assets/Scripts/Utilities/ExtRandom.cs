@@ -29,7 +29,7 @@ public static class ExtRandom<T>
     /// </summary>
     public static bool Chance(float chance)
     {
-        return chance > 0f && Random.value < chance;
+        return chance > 0f && Random.value <= chance;
     }
 
     /// <summary>
