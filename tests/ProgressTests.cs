@@ -55,6 +55,7 @@ public class ProgressTests : GameTest
             tal.AddPointToTrait(Trait.TraitType.Warrior, 2);
             tal.AdditionalAbilities.Add("PROTECT");
             PlayerInventory.Instance.AddItem(new HealingPotion(), 3);
+            PlayerInventory.Instance.AddItem(new TeamHealPotion(), 2);
             Journal.Instance.UnlockEntries("Lab", "Shop");
             Journal.Instance.FindEntryAnyCategory("Lab").Read = true;
             UnityEngine.Object.FindObjectOfType<SavedObjectsState>().ObjectsToSave[0].SetActive(false);
@@ -74,6 +75,7 @@ public class ProgressTests : GameTest
             Assert.Equal(1, PlayerTeam.Instance.Tlob.Level);
             Assert.IsType<HealingPotion>(PlayerInventory.Instance.Items[0]);
             Assert.Equal(3, PlayerInventory.Instance.Items[0].StackCount);
+            Assert.Equal(2, Assert.IsType<TeamHealPotion>(PlayerInventory.Instance.Items[1]).StackCount);
             JournalEntry[] entries = { Journal.Instance.FindEntryAnyCategory("Lab"), Journal.Instance.FindEntryAnyCategory("Shop"), Journal.Instance.FindEntryAnyCategory("Cave") };
             Assert.Equal(new[] { false, false, true }, entries.Select(e => e.locked));
             Assert.Equal(new[] { true, false, false }, entries.Select(e => e.Read));
@@ -357,6 +359,7 @@ public class ProgressTests : GameTest
     {
         SoundManager sound = Sounds();
         sound.transform.position = new Vector3(1, 2, 3);
+        sound.GetComponentInChildren<MultiTrackSoundClipMananger>().ActiveSource = null; // unset in the inspector: Start finds it on its object
         Engine.Step();
         AudioSource ui = sound.GetManager("UI").ActiveSource;
 
@@ -450,6 +453,15 @@ public class ProgressTests : GameTest
         OffsetUV scroll = water.gameObject.AddComponent<OffsetUV>();
         scroll.Speed = new[] { new Vector2(0.5f, -0.25f) };
         scroll.TextureName = new[] { "_MainTex" };
+        Material foam = new Material();
+        foreach (string name in new[] { "Foam1", "Foam2" })
+        {
+            Renderer r = Child(name, level.transform).AddComponent<MeshRenderer>();
+            r.sharedMaterial = foam;
+            OffsetUV s = r.gameObject.AddComponent<OffsetUV>();
+            s.Speed = scroll.Speed;
+            s.TextureName = scroll.TextureName;
+        }
         RealOffsetUV drift = water.gameObject.AddComponent<RealOffsetUV>();
         drift.RendererToUse = water;
         drift.Speed = new Vector2(0f, 0.75f);
@@ -475,6 +487,7 @@ public class ProgressTests : GameTest
         Material m = water.sharedMaterial;
         Assert.Equal(0.5f * Time.time - 1f, m.GetTextureOffset("_MainTex").x, 2);
         Assert.Equal(-0.25f * Time.time, m.GetTextureOffset("_MainTex").y, 2);
+        Assert.Equal(-0.25f * Time.time, foam.GetTextureOffset("_MainTex").y, 2);
         Assert.Equal(0.75f * Time.time - 1f, m.GetTextureOffset("_Detail").y, 2);
         Assert.Equal(0f, m.GetColor("_MainColor").a, 3);
         Assert.Empty(Engine.Exceptions);
@@ -558,6 +571,8 @@ public class ProgressTests : GameTest
         gained.SetValue(3, 4);
         Assert.Equal(new[] { "star_3", "empty", "star_5", "star_2", "star_empty", "star_empty" },
             gained.Stars.Concat(gained.StarsGained).Concat(gained.StarBackgrounds).Select(x => x.spriteName));
+        gained.SetValue(9, 2);
+        Assert.Equal(new[] { "star_5", "star_5" }, gained.StarsGained.Select(x => x.spriteName));
 
         UIMenuStarLabel menu = Child("Menu", panel.transform).AddComponent<UIMenuStarLabel>();
         menu.Stars = Sprites(panel, 2);
