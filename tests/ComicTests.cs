@@ -485,6 +485,19 @@ public class ComicTests : GameTest
         Assert.True(comic.IsLocked(ComicInputHandler.LockType.COMIC_MOVEMENT));
     }
 
+    [Fact]
+    public void ChallengeFinishScreenIsPlacedUnderTheCameraAndThenCallsBack()
+    {
+        Pages(1);
+        var screen = Go("Finish", cam).AddComponent<ChallengeFinishedScreen>();
+        Wake();
+        bool done = false;
+
+        cam.GetComponent<ComicCamera>().EnterChallengeFinish(2f, () => done = true);
+        Assert.Equal(4f, screen.transform.localPosition.y);
+        Assert.True(done);
+    }
+
     // ---------------------------------------------------------------- J8 comic choices
 
     [Fact]
@@ -622,6 +635,52 @@ public class ComicTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Theory]
+    [InlineData("QuestionFight")]
+    [InlineData("QuestionAvoid")]
+    public void AnsweringTheSecondQuestionClosesItAndShowsItsAnswerWhileTheFirstStaysAsItWas(string method)
+    {
+        Party();
+        Go("Observer").AddComponent<ChallengeObserver>();
+        var level = Level<SceneScript_C1_P1Updated>();
+        GameObject g = level.gameObject;
+        level.FightCollider = Go("Fight", g).AddComponent<BoxCollider>();
+        level.FightCollider0 = Go("Fight0", g).AddComponent<BoxCollider>();
+        level.AvoidCollider0 = Go("Avoid0", g).AddComponent<BoxCollider>();
+        level.FightImage0 = Go("FightImage0", g);
+        level.AvoidImage0 = Go("AvoidImage0", g);
+        Renderer answerImage = (method == "QuestionFight" ? level.FightImage0 : level.AvoidImage0).AddComponent<Renderer>();
+        answerImage.material.color = new Color(1, 1, 1, 0);
+        level.QuestionPanel0 = Go("Question0", g).AddComponent<UIPanel>();
+        level.QuestionPanel0.alpha = 0;
+        level.QuestionTraitsLock = Go("TraitsLock", g).transform;
+        level.TraitsPrefab = TraitIcon();
+        GameObject b = Go("Bubble", g);
+        b.AddComponent<UIPanel>();
+        level.TaltarenFightBubble = level.TaltarenAvoidBubble = b.AddComponent<SpeechBubbleEvent>();
+        level.TaltarenFightBubble.PartOfCollection = false;
+        level.TaltarenFightBubble.TextLabel = Go("Text", b).AddComponent<UILabel>();
+        var answer = Go("AnswerButton", level.QuestionPanel0.gameObject).AddComponent<UIButtonMessage>();
+        answer.target = g;
+        answer.functionName = method;
+        Reader(2);
+        Event<CustomCodeEvent>(Panel(0), 0).MethodName = "FadeInQuestion";
+        Wake();
+        Engine.Run(0.6f);
+
+        Tap();
+        Engine.Run(1f);
+        Assert.Equal(1f, level.QuestionPanel0.alpha);
+        Engine.Tap(answer.gameObject);
+        Assert.False(level.FightCollider0.enabled);
+        Assert.False(level.AvoidCollider0.enabled);
+        Assert.True(level.FightCollider.enabled);
+        Engine.Run(1.2f);
+        Assert.Equal(0f, level.QuestionPanel0.alpha);
+        Assert.Equal(1f, answerImage.material.color.a);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // ---------------------------------------------------------------- J9 the Episode-1 reader
 
     private SpeechBubbleScript SpeechBubble(SpeechBubbleCollection collection, int tapIndex, string text)
@@ -655,6 +714,7 @@ public class ComicTests : GameTest
         first.IsFirst = true;
         Wake();
         Engine.Run(0.2f);
+        Assert.False(reader.MoveToPrevious());
 
         Tap();
         Assert.True(Engine.RunUntil(() => !reader.IsMoving, 3f));
@@ -682,6 +742,8 @@ public class ComicTests : GameTest
         Assert.Equal(2, reader.Page);
         Tap();
         Engine.Run(0.5f);
+        Assert.Same(wp[2], reader.CurrentWaypoint);
+        Assert.False(reader.MoveToNext());
         Assert.Same(wp[2], reader.CurrentWaypoint);
 
         Swipe(300, 200);
@@ -755,6 +817,10 @@ public class ComicTests : GameTest
         Assert.True(lines.Length > 2);
         Assert.All(lines, l => Assert.InRange(l.Length, 0, 41));
         Assert.Equal(text.Replace('\n', ' '), string.Join(" ", lines.Select(l => l.Trim())));
+        string shout = "A" + new string('r', 40) + "hh!";
+        var wrapped = System.Threading.Tasks.Task.Run(() => DialogSystem.FixString("Taltaren shouts " + shout + " and charges"));
+        Assert.True(wrapped.Wait(2000));
+        Assert.Equal("Taltaren shouts \n" + shout + "\nand charges ", wrapped.Result);
 
         Level<LevelScript>();
         Pages(1);

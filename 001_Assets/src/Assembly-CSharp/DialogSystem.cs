@@ -287,7 +287,7 @@ public class DialogSystem : InstancedMonoBehaviour<DialogSystem>
 		{
 			SpeechMarkerLeft.enabled = false;
 			SpeechMarkerRight.enabled = false;
-			TalkerRight.spriteName = "empty";
+			(pos == IconPos.LEFT ? TalkerLeft : TalkerRight).spriteName = "empty";
 			return;
 		}
 		if(pos == IconPos.RIGHT)
@@ -340,13 +340,13 @@ public class DialogSystem : InstancedMonoBehaviour<DialogSystem>
 			{
 				result += words[i] + " ";
 			}
-			else if(charCount >= maxCharCountPerLine)
+			else if(charCount >= maxCharCountPerLine && charCount > words[i].Length + 1)
 			{
 				result += "\n";
 				charCount = 0;
 				i--;
 			}
-			else if (charCount >= minCharCountPerLine && charCount <= maxCharCountPerLine)
+			else
 			{
 				result += words[i] + "\n";
 				charCount = 0;

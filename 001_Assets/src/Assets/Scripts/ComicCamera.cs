@@ -118,7 +118,7 @@ public class ComicCamera : InstancedMonoBehaviour<ComicCamera>
             yield return null;
         }
 
-        ShakeObject.transform.position = originalCamPos;
+        cam.transform.position = originalCamPos;
     }
 
     private void UpdateCameraLock()
@@ -208,6 +208,10 @@ public class ComicCamera : InstancedMonoBehaviour<ComicCamera>
         ChallengeFinishedScreen ce = this.GetComponentInChildren<ChallengeFinishedScreen>();
         ce.transform.localPosition = new Vector3(ce.transform.localPosition.x, yPos*2,
             ce.transform.localPosition.z + 1);
+        if (actionDone != null)
+        {
+            actionDone();
+        }
     }
 
     public void DisplayDamageText(string value, Vector3 viewportPos, float scale, Color color,

@@ -269,10 +269,10 @@ public class SceneScript_C1_P1Updated : LevelScript
 
     public void QuestionFight()
     {
-        this.FightCollider.enabled = false;
-        this.AvoidCollider.enabled = false;
-        this.FightImage.FadeIn(null, 1f);
-        TweenAlpha.Begin(this.QuestionPanel.gameObject, 0.5f, 0f);
+        this.FightCollider0.enabled = false;
+        this.AvoidCollider0.enabled = false;
+        this.FightImage0.FadeIn(null, 1f);
+        TweenAlpha.Begin(this.QuestionPanel0.gameObject, 0.5f, 0f);
         this.TaltarenFightBubble.Execute();
         InstancedMonoBehaviour<ComicInputHandler>.Instance.Unlock(ComicInputHandler.LockType.COMIC_MOVEMENT_ALLOW_EVENTS);
         LevelScript.GiveTraitsWithIcon(PlayerCharacter.Taltaren, Trait.TraitType.Warrior, 1, this.QuestionTraitsLock);
@@ -352,10 +352,10 @@ public class SceneScript_C1_P1Updated : LevelScript
 
     public void QuestionAvoid()
     {
-        this.FightCollider.enabled = false;
-        this.AvoidCollider.enabled = false;
-        this.AvoidImage.FadeIn(null, 1f);
-        TweenAlpha.Begin(this.QuestionPanel.gameObject, 0.5f, 0f);
+        this.FightCollider0.enabled = false;
+        this.AvoidCollider0.enabled = false;
+        this.AvoidImage0.FadeIn(null, 1f);
+        TweenAlpha.Begin(this.QuestionPanel0.gameObject, 0.5f, 0f);
         this.TaltarenAvoidBubble.Execute();
         InstancedMonoBehaviour<ComicInputHandler>.Instance.OverwriteComicClick(() => this.AvoidBubbles());
         LevelScript.GiveTraitsWithIcon(PlayerCharacter.Taltaren, Trait.TraitType.Pascifist, 1, this.QuestionTraitsLock);

@@ -62,7 +62,7 @@ public class ComicInputHandler : InstancedMonoBehaviour<ComicInputHandler>
 
     public Delegate[] GetSubscribersMovingFrom()
     {
-        return MovingFromWaypoint.GetInvocationList();
+        return MovingFromWaypoint == null ? new Delegate[0] : MovingFromWaypoint.GetInvocationList();
     }
 
     // Use this for initialization

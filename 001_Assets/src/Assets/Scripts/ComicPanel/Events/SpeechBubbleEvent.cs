@@ -22,6 +22,7 @@ public class SpeechBubbleEvent : ComicPanelEvent
         if(!Started)
         {
             Started = true;
+            finishInstantly = false;
             StartCoroutine(StartChain());
         }
         else
@@ -44,7 +45,6 @@ public class SpeechBubbleEvent : ComicPanelEvent
     public bool finishInstantly;
     private IEnumerator StartDisplayText(string text)
     {
-        finishInstantly = false;
         TextLabel.text = text.Substring(0, 0);
         for (var i = 0; i <= text.Length; i++)
         {

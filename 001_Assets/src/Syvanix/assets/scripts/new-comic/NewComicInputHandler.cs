@@ -79,7 +79,7 @@ public class NewComicInputHandler : InstancedMonoBehaviour<NewComicInputHandler>
 
     public bool MoveToNext(float speed) {
         Debug.Log("A");
-        if (IsMoving) {
+        if (IsMoving || CurrentWaypoint.Next == null) {
             return false;
         }
         IsMoving = true;
@@ -93,7 +93,7 @@ public class NewComicInputHandler : InstancedMonoBehaviour<NewComicInputHandler>
 
     public bool MoveToNext(Action OnFinishedMoving = null) {
         Debug.Log("A");
-        if (IsMoving) {
+        if (IsMoving || CurrentWaypoint.Next == null) {
             return false;
         }
         IsMoving = true;
@@ -110,12 +110,12 @@ public class NewComicInputHandler : InstancedMonoBehaviour<NewComicInputHandler>
         if (IsMoving) {
             return false;
         }
-        IsMoving = true;
 
         ComicWaypoint prev = Array.Find(this.transform.parent.gameObject.GetComponentsInChildren<ComicWaypoint>(),
             x => x.Next == this.CurrentWaypoint);
 
         if (prev != null) {
+            IsMoving = true;
             EventMessageSystem.MessageEventEventCustomEvent.Send("Comic:MovingBackFromWaypoint", CurrentWaypoint);
             StartCoroutine(MoveToPreviousPoint(prev, prev.MovementCurve, OnFinishedMoving));
             this.CurrentWaypoint = prev;
@@ -127,7 +127,7 @@ public class NewComicInputHandler : InstancedMonoBehaviour<NewComicInputHandler>
             }
         }
 
-        return (true);
+        return (prev != null);
     }
 
     private IEnumerator MoveToPreviousPoint(ComicWaypoint point, AnimationCurve curve, Action onFinishedMoving) {

@@ -84,7 +84,7 @@ public class NewPageSwipe : MonoBehaviour {
             return;
         }
 
-        if ( newLockPoint == CurrentWaypoint ) {
+        if ( newLockPoint != null && newLockPoint != CurrentWaypoint ) {
             // Clamp to New Lock Point
             this.WaypointClamp = new Vector2(this.newLockPoint.transform.position.x + 3.5f, this.newLockPoint.transform.position.y + 3.5f);
         } else {
