@@ -433,6 +433,7 @@ public class AdventureTests : GameTest
         Assert.True(gold.activeSelf);
 
         Tap(door);
+        Assert.Equal(1f, Cam(vault).camera.aspect);
         Engine.Run(0.5f);
         Assert.False(stairsCam.enabled);
         Assert.True(Cam(vault).camera.enabled);
@@ -542,6 +543,35 @@ public class AdventureTests : GameTest
 
         Tap(buttons[1]);
         Assert.All(lights, l => Assert.True(l.Enabled));
+
+        box.Reset();
+        Assert.False(box.Completed);
+        Tap(buttons[0]);
+        Assert.True(lights[0].Enabled);
+    }
+
+    // A picture linked to a room object follows it out of view and back into view.
+    [Fact]
+    public void ALinkedObjectFollowsItsLinkOutOfViewAndBack()
+    {
+        World(1);
+        GameObject lab = Room("Lab", 0);
+        TriggerBase lamp = Trigger(lab, "Lamp", 0);
+        GameObject bulb = Hides(lamp, a => a.Stage = 0);
+        var on = Act<TriggerActionSetGameObjectState>(lamp, 1);
+        on.Object = bulb;
+        on.Enabled = true;
+        Act<TriggerActionSetStage>(lamp, 0).NewStage = 1;
+        var glow = Child<LinkObjectState>("Glow in the comic", scene);
+        glow.LinkedTo = bulb;
+        Play();
+
+        Tap(lamp);
+        Engine.Step();
+        Assert.False(glow.gameObject.activeSelf);
+        Tap(lamp);
+        Engine.Step();
+        Assert.True(glow.gameObject.activeSelf);
     }
 
     // The enemy in the room: its trigger starts the fight through the level; the level script

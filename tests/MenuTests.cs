@@ -4,7 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // J26-J30: the in-game menus (top menu, inventory, team and traits, journal), the older game menu and
-// stats menu, tutorial boxes and toasts, built as the level scenes hold them and driven by taps.
+// stats menu, tutorial boxes and toasts, built as the level scenes hold them and driven by taps; and
+// the side-quest gauntlet's exit prompt (J25).
 public class MenuTests : GameTest
 {
     private GameObject menuButton, inventoryButton, teamButton, journalButton, exitButton;
@@ -494,7 +495,24 @@ public class MenuTests : GameTest
         var tabs = Add<StatsSubMenuTabs>("Tabs", go.transform);
         tabs.EquipmentTab = Node("Equipment", tabs.transform);
         tabs.SkillsTab = Node("Skills", tabs.transform);
-        menu.SubMenus = new List<StatsMenuBase.StatsSubMenu> { name, traits, tabs };
+        var spells = Add<StatsMenuSkillsTab>("Spells", go.transform);
+        spells.Icons = new List<StatsMenuSkillsIcon>();
+        for (int i = 0; i < 2; i++)
+        {
+            var icon = Add<StatsMenuSkillsIcon>("Spell" + i, spells.transform);
+            icon.Icon = icon.gameObject.AddComponent<UISprite>();
+            spells.Icons.Add(icon);
+        }
+        GameObject abilities = Make("AbilityData");
+        abilities.AddComponent<AbilityData>();
+        abilities.AddComponent<DefendAbility>().ID = "SLASH";
+        var heal = abilities.AddComponent<HealAbility>();
+        heal.ID = "HEAL";
+        heal.Group = AbilityGroup.SPELLS;
+        heal.IconName = "icon_heal";
+        abilities.SetActive(true);
+        tlob.AdditionalAbilities.AddRange(new[] { "SLASH", "HEAL" });
+        menu.SubMenus = new List<StatsMenuBase.StatsSubMenu> { name, traits, tabs, spells };
         GameObject next = Button("Next", go.transform, menu, "NextCharacter");
         GameObject skills = Button("SkillsButton", go.transform, tabs, "SwitchToSkills");
         go.SetActive(true);
@@ -508,6 +526,8 @@ public class MenuTests : GameTest
         Assert.Equal("75%", traits.RightTraitValue.text);
         Assert.True(tabs.SkillsTab.activeSelf);
         Assert.False(tabs.EquipmentTab.activeSelf);
+        Assert.Equal(new[] { true, false }, spells.Icons.Select(i => i.gameObject.activeSelf));
+        Assert.Equal("icon_heal", spells.Icons[0].Icon.spriteName);
 
         Engine.Press(traits.LeftTrait.gameObject, Vector3.zero);
         Engine.Step();
@@ -672,6 +692,28 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void ATutorialStartedAsTheLastOneClosesStaysShownAndKeepsItsCallback()
+    {
+        Level();
+        Tutorials();
+        Make("Level").AddComponent<LevelScript>().gameObject.SetActive(true);
+        tutorial.Entries.Add(new TutorialBox.TutorialEntry { Id = "Next", Entries = tutorial.Entries[0].Entries });
+        bool done = false;
+        Engine.Step();
+
+        tutorial.StartTutorialEntry("ThirdChallengeIntro", () => tutorial.StartTutorialEntry("Next", () => done = true));
+        Engine.Tap(tutorial.NextButton);
+        Engine.Tap(tutorial.NextButton);
+        Engine.Run(0.6f);
+        Assert.True(tutorial.Displaying);
+        Assert.Equal(1f, tutorial.Panel.alpha, 3);
+        Engine.Tap(tutorial.NextButton);
+        Engine.Tap(tutorial.NextButton);
+        Assert.True(done);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ToastsShowOneAfterAnotherWithoutRepeats()
     {
         Level();
@@ -691,6 +733,34 @@ public class MenuTests : GameTest
         Assert.Equal(0f, infoBox.Panel.alpha, 3);
         Assert.Empty(infoBox.MessageQueue);
         Assert.False(infoBox.IsDisplaying);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // ---------------------------------------------------------------- J25 the gauntlet's exit button
+
+    [Fact]
+    public void TheGauntletsExitKeepsTheSpiritWhenTheAnswerIsNo()
+    {
+        Level();
+        Make("Observer").AddComponent<ChallengeObserver>().gameObject.SetActive(true);
+        GameObject go = Make("Level");
+        var gauntlet = go.AddComponent<SceneScript_C1_10Challenges>();
+        gauntlet.SideQuestSpirit = 4;
+        gauntlet.ExitButtonYes = Button("Yes", go.transform, gauntlet, "ExitButtonYesPressed");
+        gauntlet.ExitButtonNo = Button("No", go.transform, gauntlet, "ExitButtonNoPressed");
+        GameObject exit = Button("Exit", go.transform, gauntlet, "ExitButtonClicked");
+        go.SetActive(true);
+        Engine.Step();
+
+        Engine.Tap(exit);
+        Assert.True(gauntlet.ExitButtonNo.activeSelf);
+        Engine.Tap(gauntlet.ExitButtonNo);
+        Assert.False(gauntlet.ExitButtonYes.activeSelf);
+        Assert.Equal(4, items.CurrentSpirit);
+
+        Engine.Tap(exit);
+        Engine.Tap(gauntlet.ExitButtonYes);
+        Assert.Equal("mgIpadPlayable_ChapterSelection", Engine.LevelRequests.Last());
         Assert.Empty(Engine.Exceptions);
     }
 }

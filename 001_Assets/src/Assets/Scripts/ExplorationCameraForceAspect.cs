@@ -13,11 +13,11 @@ public class ExplorationCameraForceAspect : ExplorationCamera
 	public void SetState(bool state)
 	{
 		ForceDisabled = state;
-		if (state)
+		if (!state)
 		{
 			Do();
 		}
-		camera.enabled = state;
+		camera.enabled = !state;
 	}
 
 

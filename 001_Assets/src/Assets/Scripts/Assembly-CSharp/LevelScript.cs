@@ -681,7 +681,10 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
     public static void GiveTraitsWithIcon(Trait.TraitType type, int amount, Transform transform1)
     {
-        PlayerTeam.Instance.GiveTraitToRelevantCharacter(type);
+        for (int i = 0; i < amount; i++)
+        {
+            PlayerTeam.Instance.GiveTraitToRelevantCharacter(type);
+        }
         string message = string.Empty;
         switch (type)
         {

@@ -31,9 +31,6 @@ public class SceneScript_C1_10Challenges : SideQuestLevelScript
     {
         ExitButtonNo.SetActive(true);
         ExitButtonYes.SetActive(true);
-
-        PlayerInventory.Instance.CurrentSpirit = 0;
-        PlayerInventory.Instance.SavedSpirit = 0;
     }
 
     void ExitButtonNoPressed()
@@ -45,6 +42,9 @@ public class SceneScript_C1_10Challenges : SideQuestLevelScript
     //*********Button/function is active on empty object near yes button
     void ExitButtonYesPressed()
     {
+        PlayerInventory.Instance.CurrentSpirit = 0;
+        PlayerInventory.Instance.SavedSpirit = 0;
+
         Application.LoadLevel("mgIpadPlayable_ChapterSelection");
 
     }

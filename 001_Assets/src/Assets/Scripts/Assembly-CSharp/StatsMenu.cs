@@ -154,14 +154,16 @@ public class StatsMenuSkillsTab : StatsMenuBase.StatsSubMenu
             Icons[i].gameObject.SetActive(false);
         }
 
+        int slot = 0;
         for(int i = 0; i < toCharacter.AdditionalAbilities.Count; i++)
         {
             Ability a = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(toCharacter.AdditionalAbilities[i]);
 
             if (a.Group == AbilityGroup.SPELLS)
             {
-                Icons[i].SetAbility(a);
-                Icons[i].gameObject.SetActive(true);
+                Icons[slot].SetAbility(a);
+                Icons[slot].gameObject.SetActive(true);
+                slot++;
             }
         }
 

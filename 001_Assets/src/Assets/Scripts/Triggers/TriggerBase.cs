@@ -148,7 +148,7 @@ public class TriggerBase : MonoBehaviour
         if (isBlocked)
         {
             if(DisplayMessageIfBlocked)
-                InstancedMonoBehaviour<InfoBox>.Instance.AddLocalizedMessageToQueue("BlockedMessage", true, 2f);
+                InstancedMonoBehaviour<InfoBox>.Instance.AddLocalizedMessageToQueue(string.IsNullOrEmpty(message) ? "BlockedMessage" : message, true, 2f);
 
             if(dialogName != string.Empty)
             {

@@ -130,12 +130,13 @@ public class TutorialBox : InstancedMonoBehaviour<TutorialBox>
             return;
         LevelScript.Instance.SendMessage("TutorialFinished", currentEntry.Id);
         currentEntry = null;
-        if (OnFinished != null)
-        {
-            this.OnFinished();
-        }
+        Action finished = OnFinished;
         OnFinished = null; 
         TweenAlpha.Begin(Panel.gameObject, 0.2f, 0);
+        if (finished != null)
+        {
+            finished();
+        }
     }
 
     void Set()
@@ -173,6 +174,12 @@ public class TutorialBox : InstancedMonoBehaviour<TutorialBox>
     public void StartTutorialEntry(string id, out bool played)
     {
         played = true;
+
+        if (currentEntry != null)
+        {
+            played = false;
+            return;
+        }
 
         currentEntry = Entries.Find(x => x.Id == id);
 

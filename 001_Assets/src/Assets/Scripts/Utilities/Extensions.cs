@@ -22,15 +22,17 @@ public static class Extensions
 		return vector;
 	}
 
-	public static void UpdateY(this UnityEngine.Vector3 vector, float y)
+	public static UnityEngine.Vector3 UpdateY(this UnityEngine.Vector3 vector, float y)
 	{
 		vector.y = y;
+		return vector;
 	}
 
-	public static void UpdateXY(this UnityEngine.Vector3 vector, float x, float y)
+	public static UnityEngine.Vector3 UpdateXY(this UnityEngine.Vector3 vector, float x, float y)
 	{
 		vector.x = x;
 		vector.y = y;
+		return vector;
 	}
 
 	private static IEnumerator fadeInOverlay(GameObject Overlay, Action finished, float speed = 1)

@@ -46,6 +46,7 @@ public class FuseboxPuzzle : MonoBehaviour
 	
 	public void Reset()
 	{
+		Completed = false;
 		Light01.Enabled = true;
 		Light02.Enabled = false;
 		Light03.Enabled = true;
