@@ -333,6 +333,37 @@ public partial class FightTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J15: a fight started from a room that has nothing set to hide on a win still hands the room back.
+    [Fact]
+    public void AFightWonFromARoomWithNothingSetToHideStillReportsBackToTheRoom()
+    {
+        TriggerActionStartCombat start = null;
+        BuildFight<LevelScript>(x =>
+        {
+            x.Level.AdventureModeChallengeBlackout = Add<MeshRenderer>("Blackout", x.Scene).gameObject;
+            x.Level.AdventureCombatWinOverlay = Add<MeshRenderer>("WinOverlay", x.Scene).gameObject;
+            x.Level.AdventureModeChallengeBorder = Child("Border", x.Scene);
+            start = Add<TriggerActionStartCombat>("Enemy", x.Scene);
+            start.FromAdventure = Add<Adventure>("Room", x.Scene);
+            start.FromAdventure.Camera = start.FromAdventure.gameObject.AddComponent<Camera>();
+            start.FromAdventure.gameObject.AddComponent<CameraLock>().TopLeftLock = Add<CameraLockObject>("Corner", x.Scene);
+            start.ChallengeToStart = Add<Challenge>("RoomFight", x.Scene);
+            start.ChallengeToStart.ChallengeScripts = new List<ChallengeScript>();
+            start.ChallengeToStart.Camera = Add<Camera>("RoomFightCamera", start.ChallengeToStart.gameObject);
+            start.ChallengeToStart.Camera.gameObject.AddComponent<CameraLock>();
+            start.ColliderToDisable = start.gameObject.AddComponent<BoxCollider>();
+        });
+        start.DoAction(start.gameObject.AddComponent<TriggerBase>());
+        Engine.Run(2.5f);
+        Assert.True(start.ChallengeToStart.IsStarted);
+        start.ChallengeToStart.EndChallenge(ChallengeOutcome.PLAYER_WIN);
+        Engine.Run(3f);
+        Assert.False(start.ColliderToDisable.enabled);
+        Assert.False(start.ChallengeToStart.Camera.enabled);
+        Assert.False(ComicInputHandler.Instance.IsLocked(ComicInputHandler.LockType.ADVENTURE_MOVEMENT));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void AComicPanelEventStartsTheFightThroughItsInitSequenceWithThePartyFromTheTeam()
     {
@@ -353,11 +384,17 @@ public partial class FightTests : GameTest
         PlayerTeam.Instance.Taltaren.Hitpoints = 50;
         PlayerTeam.Instance.Taltaren.CombatChallengeData.Defense = 3;
         Vector3 cameraAt = f.Challenge.Camera.transform.position;
+        f.Challenge.Camera.enabled = false;                    // the scene holds it off until its fight
+        var started = new List<bool>();
+        ChallengeObserver.Instance.Started += (c, beforeInitialization) => started.Add(beforeInitialization);
 
         ComicInputHandler.Instance.OnArrivedAtWaypoint(wp);
         Assert.True(ComicCamera.Instance.CombatChallengeLoadingScreen.animation.IsPlaying("ChallengeAnimation"));
+        Assert.False(f.Challenge.Camera.enabled);
         Engine.Run(2.1f);
         Assert.True(f.Challenge.IsStarted);
+        Assert.True(f.Challenge.Camera.enabled);               // shown once the loading screen is through
+        Assert.Equal(new[] { true }, started);
         Assert.Same(f.Challenge, UpdatedCombatChallenge.ActiveChallenge);
         Assert.True(ComicInputHandler.Instance.IsLocked(ComicInputHandler.LockType.COMIC_MOVEMENT));
         Assert.False(f.Challenge.IsStartedFinished);
@@ -379,6 +416,7 @@ public partial class FightTests : GameTest
         Engine.Step();
         Assert.Equal("50", f.Gui.PlayerHealthBars[0].CurHealth.text);
         Assert.Equal("0", f.Gui.SpiritBar.TextLabel.text);
+        Assert.Equal(new[] { true, false }, started);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -546,6 +584,44 @@ public partial class FightTests : GameTest
         Assert.Equal(2, PlayerTeam.Instance.Tlob.Level);
         Assert.True(f.Cleared.TlobLevelUpLabel.enabled);
         AssertHandledByBlobManOutcome(f, ChallengeOutcome.PLAYER_WIN);
+    }
+
+    // A foe whose model holds its clips only under its animation prefix.
+    [Fact]
+    public void AFoeWithOnlyPrefixedClipsIdlesTakesAHitAndFallsOnThem()
+    {
+        Fight f = BuildFight<LevelScript>(x =>
+        {
+            Object.DestroyImmediate(x.Slime.Animation);
+            x.Slime.Animation = x.Slime.gameObject.AddComponent<Animation>();
+            foreach (string clip in new[] { "Idle", "LightHit", "Death" })
+                x.Slime.Animation.AddClip(new AnimationClip(), "Big_" + clip);
+            x.Slime.AnimationPrefix = "Big_";
+            x.Slime.MaxHealth = 20;
+        });
+        Begin(f);
+        Assert.True(f.Slime.Animation.IsPlaying("Big_Idle"));
+        f.Challenge.HandleAttack(f.Taltaren, f.Slime);
+        Assert.True(f.Slime.Animation.IsPlaying("Big_LightHit"));
+        f.Challenge.HandleAttack(f.Taltaren, f.Slime);
+        Assert.False(f.Slime.Alive);
+        Assert.True(f.Slime.Animation.IsPlaying("Big_Death"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The cleared screen shown where no party is, as its Display allows for.
+    [Fact]
+    public void TheClearedScreenWithNoPartyStillCountsUpShowsTheItemAndClosesOnATap()
+    {
+        Fight f = BuildFight<LevelScript>();
+        Object.Destroy(PlayerTeam.Instance.gameObject);
+        Engine.Step();
+        bool closed = false;
+        f.Cleared.Display(30, TriggerActionMessageGiveItem.ItemType.HEALING_POTION, Trait.TraitType.Warrior, () => closed = true);
+        CloseClearedScreen(f);
+        Assert.Equal("30", f.Cleared.ExperiencePointsLabel.text);
+        Assert.True(closed);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]

@@ -242,9 +242,11 @@ public partial class FightTests
             Begin(f);
             f.Inventory.CurrentSpirit = 10;
             Cast(f, f.Taltaren, "TALTAREN_CHEER", f.Taltaren);
+            f.Taltaren.LookAtPoint(f.Slime.transform.position);
             Cast(f, f.Tlob, "TLOB_SHIELD", f.Taltaren);
             GooShieldScript goo = f.Taltaren.GetComponent<TlobShieldBuff>().ShieldParticle;
             Assert.NotNull(goo);
+            Assert.True(Vector3.Angle(Vector3.right, goo.transform.forward) < 1f);   // turned as Taltaren is
             Assert.Equal(new[] { 25, 8 }, new[] { f.Taltaren.EntityStats.Strength, f.Taltaren.EntityStats.Defense });
             NextPlayerTurn(f);
             Assert.Equal(64 - 4, f.Taltaren.Health);              // 10 halved by the shield, x 0.76 for defense 8
@@ -505,6 +507,7 @@ public partial class FightTests
 
             UpdatedCombatChallengeEntity_SummonedShadowMinion fallen = spawns.SummonedMinions[2];
             fallen.TakeDamage(100);
+            Assert.True(summon.CanAICast(f.Slime));               // the fallen one no longer counts
             summons();
             Assert.False(fallen.gameObject.activeSelf);
             Assert.DoesNotContain(fallen, spawns.SummonedMinions);

@@ -95,6 +95,8 @@ public class Challenge : MonoBehaviour {
 
 		yield return new WaitForSeconds(2f);
 
+		ChallengeObserver.Instance.OnStarted(this, true);
+
 		this.InternalStartChallenge(isRestart);
 		
 		// Grab all of the scripts that are on us and initialize it with this instance
@@ -109,6 +111,7 @@ public class Challenge : MonoBehaviour {
 		});
 		
 		IsStarted = true;
+		this.SetCameraEnabled(true);
 		this.InvokeOnStarted();
 
 		if (midLoadingScreenCallback != null) {

@@ -5,8 +5,11 @@ public class PoisonousSlimeAttack : BaseAttackAbility
 
     protected override void OnAttackExecuted(AbilityContext context, bool hit = true)
     {
-        base.OnAttackExecuted(context);
+        base.OnAttackExecuted(context, hit);
 
-        BaseBuff.ApplyBuff<PoisonousAttackBuff>(context.NewGetTarget(0), context.NewCaster);
+        if (hit)
+        {
+            BaseBuff.ApplyBuff<PoisonousAttackBuff>(context.NewGetTarget(0), context.NewCaster);
+        }
     }
 }

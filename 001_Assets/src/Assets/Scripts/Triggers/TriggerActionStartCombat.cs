@@ -55,7 +55,7 @@ public class TriggerActionStartCombat : GenericTriggerAction
         ChallengeToStart.StartedFromAdventure = FromAdventure;
         LevelScript.StartNewAdventureChallenge(ChallengeToStart, (challenge, outcome) =>
         {
-            if(outcome != ChallengeOutcome.PLAYER_LOSS)
+            if(outcome != ChallengeOutcome.PLAYER_LOSS && DisableOnSuccess != null)
             {
                 DisableOnSuccess.SetActive(false);
             }

@@ -39,6 +39,7 @@ public class ChallengeClearedMenuScreen : InstancedMonoBehaviour<ChallengeCleare
 	public void Display(int xpGained, TriggerActionMessageGiveItem.ItemType itemReward, Trait.TraitType gainedTrait, Action onFinished)
 	{
 		OnMousePressed = null;
+		finishXPInstant = false;
         this.onFinished = onFinished;
         
 		XpGained = xpGained;
@@ -164,6 +165,11 @@ public class ChallengeClearedMenuScreen : InstancedMonoBehaviour<ChallengeCleare
 
     private IEnumerator DisplayExperienceBars(int xp)
     {
+        if (InstancedMonoBehaviour<PlayerTeam>.Instance == null)
+        {
+            TweenAlpha.Begin(TraitsIcon.gameObject, .5f, 1f);
+            yield break;
+        }
         PlayerCharacter taltaren = InstancedMonoBehaviour<PlayerTeam>.Instance.Taltaren;
         int levelBefore = taltaren.Level;
         float xpPercentBefore = taltaren.ExperiencePercent;

@@ -9,7 +9,7 @@ public class ShadowBossSummonMinions : Ability
     public override bool CanAICast(UpdatedCombatChallengeEntity caster)
     {
         var spawnPoints = caster.GetComponent<ShadowBossSpawnPoints>();
-        return spawnPoints.SummonedMinions.Count < 3;
+        return spawnPoints.SummonedMinions.FindAll(x => x != null && x.Alive).Count < 3;
     }
 
     protected override IEnumerator CastChain(AbilityContext context)

@@ -387,8 +387,8 @@ public class UpdatedCombatChallengeEntity : MonoBehaviour
                     StunEffect.SetActive(false);
                 }
 
-                Animation["Death"].time = 0f;
-                Animation["Death"].normalizedSpeed = 1f;
+                GetAnimation("Death").time = 0f;
+                GetAnimation("Death").normalizedSpeed = 1f;
 
                 PlayAnimation("Death", queue, crossFade, randomStart);
 
@@ -432,7 +432,7 @@ public class UpdatedCombatChallengeEntity : MonoBehaviour
     public virtual void PlayAttackToIdle1(bool queue = false, float crossFade = 0.1f)
     {
         PlayAnimation("AttackToIdle1", queue, crossFade, false);
-        PlayAnimation("Idle", queue, crossFade, false);
+        PlayAnimation("Idle", true, crossFade, false);
     }
 
     public virtual void PlayRunAnimation(bool queue = false, float crossFade = 0.1f)
@@ -465,7 +465,7 @@ public class UpdatedCombatChallengeEntity : MonoBehaviour
         {
             PlayAnimation("LightHit");
 
-            var normlizedTime = Animation["LightHit"].length;
+            var normlizedTime = GetAnimation("LightHit").length;
 
             LAHelpers.ExecuteIn(normlizedTime*0.95f, () =>
             {
@@ -523,7 +523,7 @@ public class UpdatedCombatChallengeEntity : MonoBehaviour
 
         if (randomizedStart)
         {
-            Animation[animName].normalizedTime = UnityEngine.Random.Range(0f, 1f);
+            a.normalizedTime = UnityEngine.Random.Range(0f, 1f);
         }
 
         if (crossfadeTime > 0f)
