@@ -160,7 +160,12 @@ public class CombatChallenge : Challenge
         entity.Initialize(this);
         if (!Entities.Contains(entity))
         {
-            Entities.Add(entity);
+            int index = Entities.IndexOf(enterBefore);
+            Entities.Insert(index < 0 ? Entities.Count : index, entity);
+            if (index >= 0 && index <= activeEntityIndex)
+            {
+                activeEntityIndex++;
+            }
         }
 
         entity.IsDefending = false;
@@ -212,7 +217,7 @@ public class CombatChallenge : Challenge
         AbilityContext context = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(spellId).GetContext(ActiveEntity);
 
         // Check Spirit cost of ability first and exit if player can't afford it!
-        Ability casting = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(context.SpellId);
+        Ability casting = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(spellId);
 
         if (casting.spiritCost > InstancedMonoBehaviour<PlayerInventory>.Instance.CurrentSpirit)
         {
@@ -287,7 +292,7 @@ public class CombatChallenge : Challenge
         {
             return;
         }
-        if (Input.GetKeyDown(KeyCode.Y))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.Y))
         {
             foreach(CombatChallengeEntity e in Entities)
             {
@@ -336,7 +341,7 @@ public class CombatChallenge : Challenge
                 {
                     State = CombatChallengeState.TURN_ENDING;
                 }
-                if (ActiveEntity.IsAI)
+                else if (ActiveEntity.IsAI)
                 {
                     State = CombatChallengeState.AI_TURN_INIT_PAUSE;
                     StartCoroutine(AIPause());
@@ -487,7 +492,7 @@ public class CombatChallenge : Challenge
             return;
         }
 
-        string abilityId = (target.IsAI) ? AbilityData.AATTACK : AbilityData.ATTACK;
+        string abilityId = (target.IsAI) ? AbilityData.ATTACK : AbilityData.ADEFEND;
         if (!AllowDefendClicking && abilityId == AbilityData.ADEFEND)
         {
             abilityId = AbilityData.ATTACK;

@@ -64,7 +64,7 @@ MetricData.ChallengeOutcome.Send(Challenge, outcome);
                     InstancedMonoBehaviour<ComicInputHandler>.Instance.Unlock(ComicInputHandler.LockType.COMIC_MOVEMENT);
                 if (FleeOverlay != null)
                     FleeOverlay.FadeIn(() => this.Challenge.SetCameraEnabled(false));
-                else
+                else if (WinOverlay != null)
                     WinOverlay.FadeIn(() => this.Challenge.SetCameraEnabled(false));
                 this.GetChallenge<CombatChallenge>().SaveCharacterStats();
                 Debug.Log("PLAYER FLEE");

@@ -148,7 +148,7 @@ public class TutorialAttackAbility : EnemyAttackAbility
                     target.TakeDamage(caster, damage, string.Empty, DamageType.NORMAL);
                     Destroy(Instantiate(HitParticle, target.transform.position + Vector3.up * 0.5f, Quaternion.identity), 2f);
                 }
-                if (damage > 0)
+                else if (damage > 0)
                 {
                     target.TakeDamage(caster, damage, string.Empty, DamageType.NORMAL);
                     Destroy(Instantiate(HitParticle, target.transform.position + Vector3.up * 0.5f, Quaternion.identity), 2f);

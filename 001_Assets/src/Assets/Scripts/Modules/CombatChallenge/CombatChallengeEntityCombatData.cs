@@ -94,7 +94,7 @@ public class CombatChallengeEntityCombatData : MonoBehaviour {
     }
 
     private static float DefenseFormula( CombatChallengeEntityCombatData data ) {
-        return ( data.Stats.Defense / 25f ) * 0.75f;
+        return Mathf.Clamp( ( data.Stats.Defense / 25f ) * 0.75f, 0f, 0.85f );
     }
 
     private static float CritChanceFormula( CombatChallengeEntityCombatData data ) {

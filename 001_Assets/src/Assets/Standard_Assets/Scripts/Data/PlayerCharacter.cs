@@ -34,8 +34,9 @@ public class PlayerCharacter : MonoBehaviour
             if (value >= XPRequiredForLevelUp)
             {
                 //We have level up
-                currentXp = (value - XPRequiredForLevelUp);
+                value -= XPRequiredForLevelUp;
                 LevelUp(Level + 1);
+                CurrentXp = value;
                 Debug.Log(Name + " Level up to " + Level + " new percent: " + ExperiencePercent);
             }
             else

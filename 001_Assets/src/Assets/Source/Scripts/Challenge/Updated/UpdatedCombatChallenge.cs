@@ -282,7 +282,7 @@ public class UpdatedCombatChallenge : Challenge {
                 }
             }
 
-            if (entity.OnPlayerTeam == playerEntities && entity.Alive) {
+            if (entity.OnPlayerTeam == playerEntities) {
                 yield return entity;
             }
         }
