@@ -121,16 +121,21 @@ public class ProgressTests : GameTest
         go.SetActive(true);
         level.Count = 3; level.Ratio = 1.25f; level.Name = "Tal"; level.Done = true; level.NotLoaded = 4;
 
-        Engine.PressKey(KeyCode.Q);
+        level.SaveAutoData();
         level.Count = 0; level.Ratio = 0; level.Name = null; level.Done = false; level.NotLoaded = 0;
+        // A player build: the debug keys neither save, delete nor load.
+        Engine.PressKey(KeyCode.Q);
+        Engine.PressKey(KeyCode.E);
         Engine.PressKey(KeyCode.W);
+        Assert.Equal((0, 0f, null, false), (level.Count, level.Ratio, level.Name, level.Done));
+        level.LoadAutoData();
 
         Assert.Equal((3, 1.25f, "Tal", true, 0), (level.Count, level.Ratio, level.Name, level.Done, level.NotLoaded));
         Assert.Equal(4, P31Prefs.getInt("k_kept"));
 
-        Engine.PressKey(KeyCode.E);
+        level.DeleteAllAutoKeys();
         Assert.False(P31Prefs.hasKey("k_int") || P31Prefs.hasKey("k_bool") || P31Prefs.hasKey("k_kept"));
-        Engine.PressKey(KeyCode.W);
+        level.LoadAutoData();
         Assert.Equal((5, 0.5f, "none", false), (level.Count, level.Ratio, level.Name, level.Done));
         Assert.Empty(Engine.Exceptions);
     }

@@ -437,17 +437,17 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
     public virtual void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Q))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.Q))
         {
             SaveAutoData();
         }
 
-        if (Input.GetKeyDown(KeyCode.W))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.W))
         {
             LoadAutoData();
         }
 
-        if (Input.GetKeyDown(KeyCode.E))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.E))
         {
             DeleteAllAutoKeys();
         }
