@@ -16,7 +16,7 @@ public class ShieldAbility : Ability
         var tlobShieldBuff = BaseBuff.ApplyBuff<TlobShieldBuff>(target, caster, out appliedNew);
         if (appliedNew)
         {
-            var rot = Quaternion.Euler(0, Mathf.Atan2(target.transform.forward.x, target.transform.forward.z) * Mathf.Rad2Deg, 0);
+            var rot = Quaternion.Euler(0, target.transform.eulerAngles.y, 0);
             var particle = (GameObject)Instantiate(ShieldParticle, target.transform.position, rot);
                 tlobShieldBuff.ShieldParticle = particle.GetComponent<GooShieldScript>();
         }
