@@ -320,6 +320,12 @@ public partial class FightTests
                 Defend(f);
             }
             Assert.Null(f.Taltaren.GetComponent<PoisonousAttackBuff>());
+            NextPlayerTurn(f);
+            f.SlimeAI.SkillChance = 1f;
+            Defend(f);
+            TapCircle(true);                                    // a blocked poisonous attack poisons nobody
+            NextPlayerTurn(f);
+            Assert.Null(f.Taltaren.GetComponent<PoisonousAttackBuff>());
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -148,7 +148,7 @@ public class BaseAttackAbility : MeleeAbility {
             challenge.HandleAttack(caster, target, true, caster.BaseAttackDamageType);
         }
 
-        this.OnAttackExecuted(context);
+        this.OnAttackExecuted(context, tapResult == TapCircleResult.FAILED);
 
         // appropriate wait time for the animation to finish
         yield return new WaitForSeconds(postHitTime / 2);
