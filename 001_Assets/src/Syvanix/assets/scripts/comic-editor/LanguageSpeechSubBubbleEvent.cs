@@ -18,6 +18,7 @@ public class LanguageSpeechSubBubbleEvent : MonoBehaviour {
 	}
 
 	public IEnumerator StartChain(LanguageSpeechBubbleEvent owner) {
+        this.finishInstantly = false;
         yield return new WaitForEndOfFrame();
         this.owner = owner;
 
@@ -39,8 +40,6 @@ public class LanguageSpeechSubBubbleEvent : MonoBehaviour {
     }
 
     private IEnumerator StartDisplayText(string text) {
-        this.finishInstantly = false;
-
         this.TextLabel.text = text.Substring(0, 0);
         for ( int i = 0; i <= text.Length; i++ ) {
 			
