@@ -180,19 +180,18 @@ public class Challenge : MonoBehaviour {
 		Challenge foundChallenge = null;
 		var go = GameObject.Find(name);
 		if (go != null) {
-			foundChallenge = go.GetComponent<Challenge>() as Challenge;
+			foundChallenge = go.GetComponent<Challenge>();
 		}
 		
 		return foundChallenge;
 	}
 
-	public NewTapCircle CreateAttackTapCircle(CombatChallengeEntity target, float calculateCritChance, string id, TapCircleTapped onTap, int soundNum = 1, float speed = 1f) {
+	public NewTapCircle CreateAttackTapCircle(CombatChallengeEntity target, float critChance, string id, TapCircleTapped onTap, int soundNum = 1, float speed = 1f) {
 		Vector3 point = this.ViewportCamera.WorldToViewportPoint(target.transform.position);
 		point.x = (point.x - 0.5f) * 2f;
 		point.y = (point.y - 0.5f) * 2f;
 		point.z = 0;
 
-		float critChance = calculateCritChance;
 		float missChance = 0.1f;
 		float hitChance = 1f - critChance - missChance;
 
@@ -202,7 +201,7 @@ public class Challenge : MonoBehaviour {
 		return this.GetComponentInChildren<TapCircleCreator>().StartNewTapFeature(1f, point, id, onTap, soundNum, speed);
 	}
 
-	public NewTapCircle CreateAttackTapCircle(UpdatedCombatChallengeEntity target, float calculateCritChance, string id, TapCircleTapped onTap, int soundNum = 1, float speed = 1) {
+	public NewTapCircle CreateAttackTapCircle(UpdatedCombatChallengeEntity target, float critChance, string id, TapCircleTapped onTap, int soundNum = 1, float speed = 1) {
 		return null;
 	}
 

@@ -11,27 +11,27 @@ public class ChallengeObserver : InstancedMonoBehaviour<ChallengeObserver> {
 		}
 	}
 
-	public void OnStarted(Challenge obj, bool beforeInitialization) {
+	public void OnStarted(Challenge challenge, bool beforeInitialization) {
 		if (this.Started != null) {
-			this.Started(obj, beforeInitialization);
+			this.Started(challenge, beforeInitialization);
 		}
 	}
 
-	public void OnEnded(Challenge obj, ChallengeOutcome outcome) {
+	public void OnEnded(Challenge challenge, ChallengeOutcome outcome) {
 		if (this.Ended != null) {
-			this.Ended(obj, outcome);
+			this.Ended(challenge, outcome);
 		}
 	}
 
-	public void OnTargetSelectedForAbility(Challenge arg1, UpdatedCombatChallengeEntity arg2) {
+	public void OnTargetSelectedForAbility(Challenge challenge, UpdatedCombatChallengeEntity target) {
 		if (TargetSelectedForAbility != null) {
-			TargetSelectedForAbility(arg1, arg2);
+			TargetSelectedForAbility(challenge, target);
 		}
 	}
 
-	public void OnAbilitySelected(Challenge arg1, AbilityContext arg2) {
+	public void OnAbilitySelected(Challenge challenge, AbilityContext context) {
 		if (AbilitySelected != null) {
-			AbilitySelected(arg1, arg2);
+			AbilitySelected(challenge, context);
 		}
 	}
 }

@@ -427,9 +427,9 @@ public class DialogSystem : InstancedMonoBehaviour<DialogSystem>
 	
 	
 	#region UTILITY
-	public bool IsDialogLocked(string door01locked)
+	public bool IsDialogLocked(string treeName)
 	{
-		return usedLocks.Contains(DialogTrees[door01locked].KeyLock);
+		return usedLocks.Contains(DialogTrees[treeName].KeyLock);
 	}
 	
 	public bool IsDialogLocked(DialogTree tree)
@@ -518,7 +518,7 @@ public class DialogActionDialogChoice : DialogAction
 	{
 		System = currentsystem;
 		System.TemporaryHide();
-		InstancedMonoBehaviour<DialogChoiceMenu>.Instance.DiaplyChoice(Text, ChoiceOne, ChoiceTwo, SendMessageOneToLevelScript, SendMessageTwoToLevelScript);
+		InstancedMonoBehaviour<DialogChoiceMenu>.Instance.DisplayChoice(Text, ChoiceOne, ChoiceTwo, SendMessageOneToLevelScript, SendMessageTwoToLevelScript);
 	}
 	
 	void SendMessageOneToLevelScript()
@@ -782,9 +782,9 @@ public class MessageEventEventCustomEvent
 
 public class MessageEventChallengeFinished : MessageEventBase<ChallengeFinished>
 {
-    public void Send(Challenge challenge, TriggerBase triggeredFrom, ChallengeOutcome playerWon)
+    public void Send(Challenge challenge, TriggerBase triggeredFrom, ChallengeOutcome outcome)
     {
-        handlers.ForEach((x)=>x(challenge, triggeredFrom, playerWon));
+        handlers.ForEach((x)=>x(challenge, triggeredFrom, outcome));
     }
 }
 

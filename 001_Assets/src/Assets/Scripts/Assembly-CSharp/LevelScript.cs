@@ -10,10 +10,10 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
     public class SavedDataAttribute : System.Attribute
     {
-        public SavedDataAttribute(string uniqueName, System.Type t, object defaultValue, bool load = true, bool save = true)
+        public SavedDataAttribute(string uniqueName, System.Type dataType, object defaultValue, bool load = true, bool save = true)
         {
             UniqueName = uniqueName;
-            T = t;
+            DataType = dataType;
             DefaultValue = defaultValue;
             Load = load;
             Save = save;
@@ -21,7 +21,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
         public string UniqueName { get; set; }
 
-        public System.Type T { get; set; }
+        public System.Type DataType { get; set; }
 
         public object DefaultValue { get; set; }
 
@@ -32,12 +32,12 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
     public class MethodSavedDataAttribute : SavedDataAttribute
     {
-        public MethodSavedDataAttribute(string d):base(string.Empty, null, null)
+        public MethodSavedDataAttribute(string methodName):base(string.Empty, null, null)
         {
-            D = d;
+            MethodName = methodName;
         }
 
-        public string D { get; set; }
+        public string MethodName { get; set; }
     }
 
     public delegate void AutoDataDelegate(int type);
@@ -225,12 +225,12 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
         ComicInputHandler.Instance.Lock(ComicInputHandler.LockType.ADVENTURE_MOVEMENT);
 
         ChallengeFinishedDelegate wrapper = null;
-        wrapper = (x, y) =>
+        wrapper = (challenge, outcome) =>
         {
             Debug.Log("Finished " + to);
-            x.OnFinished -= wrapper;
+            challenge.OnFinished -= wrapper;
             ComicInputHandler.Instance.Unlock(ComicInputHandler.LockType.ADVENTURE_MOVEMENT);
-            if (y == ChallengeOutcome.PLAYER_WIN)
+            if (outcome == ChallengeOutcome.PLAYER_WIN)
             {
                 foreach (var s in objectsToDisableOnFinished)
                 {
@@ -238,9 +238,9 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
                     if (first) first.SetActive(false);
                 }
                 if (onFinished != null)
-                    onFinished(x, y);
+                    onFinished(challenge, outcome);
             }
-            if (y == ChallengeOutcome.PLAYER_FLEE)
+            if (outcome == ChallengeOutcome.PLAYER_FLEE)
             {
                 foreach (var s in objectsToDisableOnFinished)
                 {
@@ -259,7 +259,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
                     }
                 }
                 if (onFinished != null)
-                    onFinished(x, y);
+                    onFinished(challenge, outcome);
             }
         };
         to.OnFinished += wrapper;
@@ -384,9 +384,9 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
     }
     
 
-    protected virtual void SaveChapterPartReturnToChapterSelection(string l)
+    protected virtual void SaveChapterPartReturnToChapterSelection(string levelCompleted)
     {
-        int levelChapter = int.Parse(l);
+        int levelChapter = int.Parse(levelCompleted);
 
 
         var pc = PlayerTeam.Instance.GetCharacter("Taltaren");
@@ -476,7 +476,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
                 if (msda != null && msda.Save)
                 {
-					AutoDataDelegate del = (AutoDataDelegate)System.Delegate.CreateDelegate(typeof(AutoDataDelegate), this, msda.D, true);
+					AutoDataDelegate del = (AutoDataDelegate)System.Delegate.CreateDelegate(typeof(AutoDataDelegate), this, msda.MethodName, true);
 					if (del != null)
                     {
                         del(0);
@@ -493,7 +493,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
                         Debug.Log("Saving data for " + sda.UniqueName);
 
 
-                        SetData(f.GetValue(this), sda.T, sda.UniqueName);
+                        SetData(f.GetValue(this), sda.DataType, sda.UniqueName);
                     }
                 }
             }
@@ -515,7 +515,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
                 if (msda != null && msda.Load)
                 {
-					AutoDataDelegate del = (AutoDataDelegate)System.Delegate.CreateDelegate(typeof(AutoDataDelegate), this, msda.D, true);
+					AutoDataDelegate del = (AutoDataDelegate)System.Delegate.CreateDelegate(typeof(AutoDataDelegate), this, msda.MethodName, true);
 					if (del != null)
                     {
                         del(1);   
@@ -528,7 +528,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
                     if (sda != null && sda.Load)
                     {
                         object data = null;
-                        if (GetData(out data, sda.T, sda.UniqueName))
+                        if (GetData(out data, sda.DataType, sda.UniqueName))
                         {
                             Debug.Log("Loading saved data for: " + sda.UniqueName + " " + data);
                             f.SetValue(this, data);
@@ -559,7 +559,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
                 if (msda != null)
                 {
-					AutoDataDelegate del = (AutoDataDelegate)System.Delegate.CreateDelegate(typeof(AutoDataDelegate), this, msda.D, true);
+					AutoDataDelegate del = (AutoDataDelegate)System.Delegate.CreateDelegate(typeof(AutoDataDelegate), this, msda.MethodName, true);
 					if (del != null)
                     {
                         del(2);
@@ -661,7 +661,7 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
 
     #region Events
 
-    public static void GiveTraitsWithIcon(PlayerCharacter c, Trait.TraitType type, int amount, Transform transform1)
+    public static void GiveTraitsWithIcon(PlayerCharacter c, Trait.TraitType type, int amount, Transform iconParent)
     {
         c.AddPointToTrait(type, amount);
         string message = string.Empty;
@@ -676,10 +676,10 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
             default:
                 break;
         }
-        CreateTraitsIcon(transform1,message);
+        CreateTraitsIcon(iconParent,message);
     }
 
-    public static void GiveTraitsWithIcon(Trait.TraitType type, int amount, Transform transform1)
+    public static void GiveTraitsWithIcon(Trait.TraitType type, int amount, Transform iconParent)
     {
         for (int i = 0; i < amount; i++)
         {
@@ -697,23 +697,23 @@ public class LevelScript : InstancedMonoBehaviour<LevelScript>
             default:
                 break;
         }
-        if (transform1 != null)
+        if (iconParent != null)
         {
-            CreateTraitsIcon(transform1, message);
+            CreateTraitsIcon(iconParent, message);
         }
     }
 
-    public static void CreateTraitsIcon(Transform transform1, string message = "")
+    public static void CreateTraitsIcon(Transform iconParent, string message = "")
     {
-        var traitsIcon = LAHelpers.Instantiate(Instance, Instance.TraitsPrefab, transform1.gameObject, Vector3.zero);
+        var traitsIcon = LAHelpers.Instantiate(Instance, Instance.TraitsPrefab, iconParent.gameObject, Vector3.zero);
         traitsIcon.AmountLabel.text = message;
         traitsIcon.transform.localScale = Vector3.one;
         LAHelpers.ExecuteIn(0.5f, traitsIcon.DisplayComic, null);
     }
 
-    public static void CreateTraitsIconForAdventure(Transform transform1)
+    public static void CreateTraitsIconForAdventure(Transform iconParent)
     {
-        var traitsIcon = LAHelpers.Instantiate(Instance, Instance.TraitsPrefab, transform1.gameObject, Vector3.zero);
+        var traitsIcon = LAHelpers.Instantiate(Instance, Instance.TraitsPrefab, iconParent.gameObject, Vector3.zero);
         LAHelpers.ExecuteIn(0.5f, traitsIcon.DisplayAdventure, null);
     }
 

@@ -45,7 +45,7 @@ public class TriggerActionPlayAnimation : GenericTriggerAction
         b.Use();
     }
 
-    void km()
+    void PlayClip()
     {
         Animation.Play(Clip.name);
         return;

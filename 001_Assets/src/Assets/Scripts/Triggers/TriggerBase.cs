@@ -15,10 +15,10 @@ public class TriggerBase : MonoBehaviour
 
         public bool Unlocked = false;
 
-        public bool Blocks(TriggerBase triggerBase, out string blockMessage, out string dialogmessage)
+        public bool Blocks(TriggerBase triggerBase, out string blockMessage, out string dialogName)
         {
             blockMessage = string.Empty;
-            dialogmessage = string.Empty;
+            dialogName = string.Empty;
 
             if(Unlocked)
             {
@@ -51,7 +51,7 @@ public class TriggerBase : MonoBehaviour
                 return false; // blocking unit is removed
             }
 
-            dialogmessage = DialogToPlay;
+            dialogName = DialogToPlay;
 
             blockMessage = BlockedMessage;
 

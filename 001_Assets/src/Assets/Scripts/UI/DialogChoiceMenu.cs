@@ -30,7 +30,7 @@ public class DialogChoiceMenu : InstancedMonoBehaviour<DialogChoiceMenu>
         TwoMethod = null;
     }
 
-    public void DiaplyChoice(string text, string choiceOne, string choiceTwo, Action oneMethod, Action twoMethod)
+    public void DisplayChoice(string text, string choiceOne, string choiceTwo, Action oneMethod, Action twoMethod)
     {
         TextLabel.text = text;
         ChoiceOneLabel.text = choiceOne;

@@ -5,13 +5,13 @@ public class QTEHandler : MonoBehaviour
     public ChallengeGUI ChallengeGUI;
     public QTETapCircle TapCirclePrefab;
 
-    public QTETapCircle CreateTapCircle(UpdatedCombatChallengeEntity target, int calculateCritChance, string id, TapCircleTapped onTap, int soundNum, float speed)
+    public QTETapCircle CreateTapCircle(UpdatedCombatChallengeEntity target, int critChance, string id, TapCircleTapped onTap, int soundNum, float speed)
     {
-        var auButton = LAHelpers.Instantiate<QTETapCircle>(this, TapCirclePrefab, gameObject, Vector3.zero);
+        var tapCircle = LAHelpers.Instantiate<QTETapCircle>(this, TapCirclePrefab, gameObject, Vector3.zero);
 
-        auButton.Initialize(target, calculateCritChance, id, onTap, soundNum, speed);
-        auButton.Target = target;
+        tapCircle.Initialize(target, critChance, id, onTap, soundNum, speed);
+        tapCircle.Target = target;
 
-        return auButton;
+        return tapCircle;
     }
 }

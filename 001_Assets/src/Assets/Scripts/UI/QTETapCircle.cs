@@ -113,7 +113,7 @@ public class QTETapCircle : MonoBehaviour
         Destroy(gameObject);
     }
 
-    public void Initialize(UpdatedCombatChallengeEntity target, int calculateCritChance, string id, TapCircleTapped onTap, int soundNum, float speed)
+    public void Initialize(UpdatedCombatChallengeEntity target, int critChance, string id, TapCircleTapped onTap, int soundNum, float speed)
     {
         this.speed = speed;
         Target = target;

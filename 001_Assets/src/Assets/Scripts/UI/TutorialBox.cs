@@ -204,8 +204,8 @@ public class TutorialBox : InstancedMonoBehaviour<TutorialBox>
     {
     }
 
-    public TutorialBox.TutorialEntry GetTutorialById(string firstchallengetarget)
+    public TutorialBox.TutorialEntry GetTutorialById(string id)
     {
-        return Entries.Find(x => x.Id == firstchallengetarget);
+        return Entries.Find(x => x.Id == id);
     }
 }

@@ -129,7 +129,7 @@ public class SceneScript_C1_P1Updated : LevelScript
         }
     }
 
-    private void Instance_Ended(Challenge obj, ChallengeOutcome outcome)
+    private void Instance_Ended(Challenge challenge, ChallengeOutcome outcome)
     {
         if (!this.HasDisplayedDeathTutorial && outcome == ChallengeOutcome.PLAYER_LOSS)
         {
@@ -141,41 +141,41 @@ public class SceneScript_C1_P1Updated : LevelScript
             this.HasDisplayedDeathTutorial = true;
         }
 
-        if (outcome != ChallengeOutcome.PLAYER_LOSS && obj == this.FirstChallenge)
+        if (outcome != ChallengeOutcome.PLAYER_LOSS && challenge == this.FirstChallenge)
         {
             this.HandleFirstChallengeOutcome(outcome);
         }
 
-        if (outcome != ChallengeOutcome.PLAYER_LOSS && obj == this.SecondChallenge)
+        if (outcome != ChallengeOutcome.PLAYER_LOSS && challenge == this.SecondChallenge)
         {
             this.HandleSecondChallengeOutcome(outcome);
         }
     }
 
-    private void Instance_AbilitySelected(Challenge arg1, AbilityContext arg2)
+    private void Instance_AbilitySelected(Challenge challenge, AbilityContext context)
     {
-        if (arg2.SpellId == "DEFEND" && this.FirstChallenge != null)
+        if (context.SpellId == "DEFEND" && this.FirstChallenge != null)
         {
-            bool value;
-            InstancedMonoBehaviour<TutorialBox>.Instance.StartTutorialEntry("FirstChallengeTarget", out value);
+            bool played;
+            InstancedMonoBehaviour<TutorialBox>.Instance.StartTutorialEntry("FirstChallengeTarget", out played);
 
-            if (value)
+            if (played)
             {
-                (arg1 as UpdatedCombatChallenge).WaitExecutingContext = true;
+                (challenge as UpdatedCombatChallenge).WaitExecutingContext = true;
             }
         }
     }
 
-    private void Instance_TargetSelected(Challenge arg1, UpdatedCombatChallengeEntity arg2)
+    private void Instance_TargetSelected(Challenge challenge, UpdatedCombatChallengeEntity target)
     {
-        if (arg1 == this.FirstChallenge)
+        if (challenge == this.FirstChallenge)
         {
-            bool value;
-            InstancedMonoBehaviour<TutorialBox>.Instance.StartTutorialEntry("FirstChallengeTarget", out value);
+            bool played;
+            InstancedMonoBehaviour<TutorialBox>.Instance.StartTutorialEntry("FirstChallengeTarget", out played);
 
-            if (value)
+            if (played)
             {
-                (arg1 as UpdatedCombatChallenge).WaitExecutingContext = true;
+                (challenge as UpdatedCombatChallenge).WaitExecutingContext = true;
             }
         }
     }
@@ -198,14 +198,14 @@ public class SceneScript_C1_P1Updated : LevelScript
         }
     }
 
-    private void Instance_Started(Challenge arg1, bool arg2)
+    private void Instance_Started(Challenge challenge, bool beforeInitialization)
     {
-        if (arg1 == this.FirstChallenge && arg2)
+        if (challenge == this.FirstChallenge && beforeInitialization)
         {
-            arg1.InputEnabled = false;
+            challenge.InputEnabled = false;
             LAHelpers.ExecuteIn(0.2f, delegate
             {
-                arg1.InputEnabled = false;
+                challenge.InputEnabled = false;
             });
             LAHelpers.ExecuteIn(3f, delegate
             {
@@ -213,12 +213,12 @@ public class SceneScript_C1_P1Updated : LevelScript
             });
         }
 
-        if (arg1 == this.ThirdChallenge && arg2)
+        if (challenge == this.ThirdChallenge && beforeInitialization)
         {
-            arg1.InputEnabled = false;
+            challenge.InputEnabled = false;
             LAHelpers.ExecuteIn(0.2f, delegate
             {
-                arg1.InputEnabled = false;
+                challenge.InputEnabled = false;
             });
             LAHelpers.ExecuteIn(1f, delegate
             {
@@ -226,19 +226,19 @@ public class SceneScript_C1_P1Updated : LevelScript
             });
         }
 
-        if ((arg1 as UpdatedCombatChallenge).CombatChallengeType == UpdatedCombatChallenge.ECombatChallengeType.ADVENTURE && !this.hasShownFirstAdventureTutorial)
+        if ((challenge as UpdatedCombatChallenge).CombatChallengeType == UpdatedCombatChallenge.ECombatChallengeType.ADVENTURE && !this.hasShownFirstAdventureTutorial)
         {
             this.hasShownFirstAdventureTutorial = true;
-            arg1.InputEnabled = false;
+            challenge.InputEnabled = false;
             LAHelpers.ExecuteIn(0.2f, delegate
             {
-                arg1.InputEnabled = false;
+                challenge.InputEnabled = false;
             });
             LAHelpers.ExecuteIn(1f, delegate
             {
                 InstancedMonoBehaviour<TutorialBox>.Instance.StartTutorialEntry("FirstAdventureChallengeIntro", delegate
                 {
-                    arg1.InputEnabled = true;
+                    challenge.InputEnabled = true;
                 });
             });
         }
@@ -247,13 +247,13 @@ public class SceneScript_C1_P1Updated : LevelScript
     private void FadeInQuestion0(CustomCodeEvent e)
     {
         TweenAlpha.Begin(this.QuestionPanel.gameObject, 1f, 1f);
-        LAHelpers.ExecuteIn(0.5f, new Action(e.Finish));
+        LAHelpers.ExecuteIn(0.5f, e.Finish);
     }
 
     private void FadeInQuestion(CustomCodeEvent e)
     {
         TweenAlpha.Begin(this.QuestionPanel0.gameObject, 1f, 1f);
-        LAHelpers.ExecuteIn(0.5f, new Action(e.Finish));
+        LAHelpers.ExecuteIn(0.5f, e.Finish);
     }
 
     public void QuestionFight0()
@@ -303,9 +303,9 @@ public class SceneScript_C1_P1Updated : LevelScript
 
     private void HandleSecondChallengeOutcome(ChallengeOutcome outcome)
     {
-        bool flag = InstancedMonoBehaviour<PlayerTeam>.Instance.Taltaren.GetTraitPoints(Trait.TraitType.Warrior) >= InstancedMonoBehaviour<PlayerTeam>.Instance.Taltaren.GetTraitPoints(Trait.TraitType.Pascifist);
+        bool isWarrior = InstancedMonoBehaviour<PlayerTeam>.Instance.Taltaren.GetTraitPoints(Trait.TraitType.Warrior) >= InstancedMonoBehaviour<PlayerTeam>.Instance.Taltaren.GetTraitPoints(Trait.TraitType.Pascifist);
 
-        if (flag)
+        if (isWarrior)
         {
             if (outcome == ChallengeOutcome.PLAYER_WIN)
             {
@@ -454,10 +454,10 @@ public class SceneScript_C1_P1Updated : LevelScript
         }
     }
 
-    private void Door01LockedSlamIntoDoor(DialogSystem t)
+    private void Door01LockedSlamIntoDoor(DialogSystem dialogSystem)
     {
-        t.SetSpeaker(IconPos.LEFT, "empty");
-        t.SetSpeaker(IconPos.RIGHT, "empty");
+        dialogSystem.SetSpeaker(IconPos.LEFT, "empty");
+        dialogSystem.SetSpeaker(IconPos.RIGHT, "empty");
         LAHelpers.ExecuteIn(1f, delegate
         {
             InstancedMonoBehaviour<ComicCamera>.Instance.CameraShake(0.5f, 0.1f);
@@ -466,7 +466,7 @@ public class SceneScript_C1_P1Updated : LevelScript
 
     private void LearnCheer()
     {
-        InstancedMonoBehaviour<ComicInputHandler>.Instance.OverwriteComicClick(new Func<IEnumerator>(this.LearnCheerChain));
+        InstancedMonoBehaviour<ComicInputHandler>.Instance.OverwriteComicClick(this.LearnCheerChain);
         InstancedMonoBehaviour<PlayerTeam>.Instance.GetCharacter("Taltaren").AdditionalAbilities.Add("TALTAREN_CHEER");
     }
 

@@ -162,12 +162,12 @@ public class SceneScript_C1_P2 : LevelScript
 				break;
 
 			case "Waypoint_74":
-				var shadowMinionChallenge7 =
+				var shadowBossChallenge7 =
 					GameObject.Find("/Challenges_Part2/Challenge_07_ShadowBoss").GetComponent<Challenge>();
 
-				if (!shadowMinionChallenge7.HasBeenCompleted)
+				if (!shadowBossChallenge7.HasBeenCompleted)
 				{
-					shadowMinionChallenge7.StartChallenge(true);
+					shadowBossChallenge7.StartChallenge(true);
 				}
 				break;
 		}

@@ -49,10 +49,10 @@ public class UIMenuStarLabel : MonoBehaviour
 		}
 		for (int k = 0; k < BaseValue; k++)
 		{
-			int num = Mathf.FloorToInt((float)k / 5f);
-			int num2 = k - num * 5 + 1;
-		    StarBackgrounds[num].spriteName = "star_empty";   
-			Stars[num].spriteName = "star_" + num2;
+			int starIndex = Mathf.FloorToInt(k / 5f);
+			int pointsInStar = k - starIndex * 5 + 1;
+		    StarBackgrounds[starIndex].spriteName = "star_empty";   
+			Stars[starIndex].spriteName = "star_" + pointsInStar;
 		}
 		if (NewValue == BaseValue)
 		{
@@ -61,27 +61,27 @@ public class UIMenuStarLabel : MonoBehaviour
 
 
 		//We have gained a star
-		int num3 = NewValue - BaseValue;
-		if (num3 > 0)
+		int difference = NewValue - BaseValue;
+		if (difference > 0)
 		{
-			for (int l = 0; l < num3; l++)
+			for (int l = 0; l < difference; l++)
 			{
-				int num4 = Mathf.FloorToInt((float)(BaseValue + l) / 5f);
-                StarBackgrounds[num4].spriteName = "star_empty";
+				int starIndex = Mathf.FloorToInt((BaseValue + l) / 5f);
+                StarBackgrounds[starIndex].spriteName = "star_empty";
                 Spikes[BaseValue + l].color = Color.green;
 				Spikes[BaseValue + l].gameObject.SetActive(true);
 			}
 		}
 		else
 		{
-			for (int m = 0; m < -num3; m++)
+			for (int m = 0; m < -difference; m++)
 			{
 				if (BaseValue - m < 0)
 				{
 					break;
 				}
-				int num5 = Mathf.FloorToInt((float)(BaseValue - m - 1) / 5f);
-			    StarBackgrounds[num5].spriteName = "star_empty";
+				int starIndex = Mathf.FloorToInt((BaseValue - m - 1) / 5f);
+			    StarBackgrounds[starIndex].spriteName = "star_empty";
                 Spikes[BaseValue - m - 1].color = Color.red;
 				Spikes[BaseValue - m - 1].gameObject.SetActive(true);
 			}

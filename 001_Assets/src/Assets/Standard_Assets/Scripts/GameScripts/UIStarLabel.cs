@@ -16,9 +16,9 @@ public class UIStarLabel : MonoBehaviour
 
 		for (int j = 0; j < value; j++)
 		{
-			int num = Mathf.FloorToInt((float) j/5f);
-			int num2 = j - num*5 + 1;
-			Stars[num].spriteName = "star_" + num2;
+			int starIndex = Mathf.FloorToInt(j / 5f);
+			int pointsInStar = j - starIndex*5 + 1;
+			Stars[starIndex].spriteName = "star_" + pointsInStar;
 		}
 	}
 }

@@ -19,22 +19,22 @@ public class UIStarLabelGained : UIStarLabel
 
         for (int j = 0; j < value; ++j)
 		{
-            int fon = Mathf.FloorToInt((float)j / 5f);
-            int num2 = j - fon * 5 + 1;
-		    Stars[fon].spriteName = "star_" + num2;
+            int starIndex = Mathf.FloorToInt(j / 5f);
+            int pointsInStar = j - starIndex * 5 + 1;
+		    Stars[starIndex].spriteName = "star_" + pointsInStar;
 		}
 
 	    for (int k = 0; k < value+gained; ++k)
 	    {
-	        int fon = Mathf.FloorToInt((float) k/5f);
-	        int num2 = k - fon*5 + 1;
-	        StarsGained[fon].spriteName = "star_" + num2;
+	        int starIndex = Mathf.FloorToInt(k / 5f);
+	        int pointsInStar = k - starIndex*5 + 1;
+	        StarsGained[starIndex].spriteName = "star_" + pointsInStar;
 	    }
 
 	    for (int j = 0; j < value+gained; ++j)
 		{
-			int fon = Mathf.FloorToInt((float) j/5f);
-			StarBackgrounds[fon].spriteName = "star_empty";
+			int starIndex = Mathf.FloorToInt(j / 5f);
+			StarBackgrounds[starIndex].spriteName = "star_empty";
 		}
 	}
 }

@@ -8,7 +8,7 @@ public class UpdatedCombatChallenge : Challenge {
     public List<UpdatedCombatChallengeEntity> CombatChallengeEntities = new List<UpdatedCombatChallengeEntity>();
     public AudioClip ChallengeSoundtrack;
     private AudioClip SoundtrackBeforeChallenge;
-    private float SoundtrackVolueBeforeChallenge;
+    private float SoundtrackVolumeBeforeChallenge;
     public ECombatChallengeType CombatChallengeType;
 
     public TriggerActionMessageGiveItem.ItemType ItemReward = TriggerActionMessageGiveItem.ItemType.HEALING_POTION;
@@ -87,7 +87,7 @@ public class UpdatedCombatChallenge : Challenge {
     protected override void InternalStartChallenge(bool isRestart) {
         if (ChallengeSoundtrack != null) {
             SoundtrackBeforeChallenge = InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").CurrentMainSource.clip;
-			SoundtrackVolueBeforeChallenge = InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").CurrentMainSource.volume;
+			SoundtrackVolumeBeforeChallenge = InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").CurrentMainSource.volume;
             InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").FadeToClip(ChallengeSoundtrack, 0.1f, 0);
         }
         IsRestartPlay = isRestart;
@@ -175,8 +175,8 @@ public class UpdatedCombatChallenge : Challenge {
             if (!alreadyHaveTrait) {
                 InstancedMonoBehaviour<PlayerTeam>.Instance.Taltaren.AddPointToTrait(traitType, 1);
             }
-            bool giveItem = Random.value > ItemRewardPercent;
-            InstancedMonoBehaviour<ChallengeClearedMenuScreen>.Instance.Display(ExperienceReward, giveItem ? TriggerActionMessageGiveItem.ItemType.NONE : ItemReward, traitType, () => {
+            bool withholdItem = Random.value > ItemRewardPercent;
+            InstancedMonoBehaviour<ChallengeClearedMenuScreen>.Instance.Display(ExperienceReward, withholdItem ? TriggerActionMessageGiveItem.ItemType.NONE : ItemReward, traitType, () => {
                 OutcomePanelHandler.HandleOutcome(outcome, true);
             });
         }
@@ -185,7 +185,7 @@ public class UpdatedCombatChallenge : Challenge {
             float randomStartTime = ExtRandom<float>.Choice(new[] {
                 0f, 11f, 26f, 43f, 53f,
             });
-            InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").FadeToClip(SoundtrackBeforeChallenge, SoundtrackVolueBeforeChallenge, randomStartTime);
+            InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").FadeToClip(SoundtrackBeforeChallenge, SoundtrackVolumeBeforeChallenge, randomStartTime);
 			this.Print("Test");
         }
         ActiveChallenge = null;
@@ -210,19 +210,19 @@ public class UpdatedCombatChallenge : Challenge {
             if (aiIsExecuting) {
                 return;
             }
-            var aiWithTurnLeft = GetPlayerAIWithTurnLeft();
-            if (aiWithTurnLeft) {
+            var playerAI = GetPlayerAIWithTurnLeft();
+            if (playerAI) {
                 aiIsExecuting = true;
-                aiWithTurnLeft.CombatChallengeAI.DoTurn();
+                playerAI.CombatChallengeAI.DoTurn();
             } else {
-                var aiWithTurnLeft1 = GetAIWithTurnLeft();
+                var enemyAI = GetAIWithTurnLeft();
 
-                if (aiWithTurnLeft1 == null) {
+                if (enemyAI == null) {
                     PlayerTurnStarted();
                 } else {
                     Debug.Log("AI EXECUTING TURN");
                     aiIsExecuting = true;
-                    aiWithTurnLeft1.CombatChallengeAI.DoTurn();
+                    enemyAI.CombatChallengeAI.DoTurn();
                 }
             }
         }
@@ -466,8 +466,7 @@ public class UpdatedCombatChallenge : Challenge {
 
                 Ray ray = Camera.ScreenPointToRay(Input.mousePosition);
                 RaycastHit info;
-                bool raycast = Physics.Raycast(ray, out info, 50);
-                if (raycast) {
+                if (Physics.Raycast(ray, out info, 50)) {
                     GameObject hit = info.collider.gameObject;
                     var entity = hit.GetComponent<UpdatedCombatChallengeEntity>();
                     if (entity) {

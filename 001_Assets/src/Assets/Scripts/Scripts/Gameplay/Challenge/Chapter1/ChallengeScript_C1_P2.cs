@@ -8,15 +8,15 @@ public class ChallengeScript_C1_P2 : DefaultChallengeScript
 
 		if (isRestart)
 		{
-			var dungeon = GetChallenge<CombatChallenge>();
+			var combatChallenge = GetChallenge<CombatChallenge>();
 			
 			if (InstancedMonoBehaviour<PlayerTeam>.Instance.GetCharacter("Taltaren").GetTraitPoints(Trait.TraitType.Pascifist) > InstancedMonoBehaviour<PlayerTeam>.Instance.GetCharacter("Taltaren").GetTraitPoints(Trait.TraitType.Warrior))
 			{
-				dungeon.ExecuteNonCombatAbility("TALTAREN_SUMMON_SHIELD", dungeon.GetEntity("Taltaren"));
+				combatChallenge.ExecuteNonCombatAbility("TALTAREN_SUMMON_SHIELD", combatChallenge.GetEntity("Taltaren"));
 			}
 			else
 			{
-				dungeon.ExecuteNonCombatAbility("TALTAREN_SUMMON_SWORD", dungeon.GetEntity("Taltaren"));
+				combatChallenge.ExecuteNonCombatAbility("TALTAREN_SUMMON_SWORD", combatChallenge.GetEntity("Taltaren"));
 			}
 		}
 	}

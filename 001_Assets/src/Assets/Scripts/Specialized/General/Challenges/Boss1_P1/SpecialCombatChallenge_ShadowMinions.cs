@@ -61,8 +61,8 @@ public class SpecialCombatChallenge_ShadowMinions : UpdatedCombatChallenge
             }
             else
             {
-                var randomAi = GetAIWithTurnLeft();
-                if (randomAi == null)
+                var enemyAI = GetAIWithTurnLeft();
+                if (enemyAI == null)
                 {
                     PlayerTurnStarted();
                 }
@@ -70,7 +70,7 @@ public class SpecialCombatChallenge_ShadowMinions : UpdatedCombatChallenge
                 {
                     Debug.Log("AI EXECUTING TURaN");
                     aiIsExecuting = true;
-                    randomAi.CombatChallengeAI.DoTurn();
+                    enemyAI.CombatChallengeAI.DoTurn();
                 }
             }
         }
