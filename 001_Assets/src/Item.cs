@@ -14,7 +14,7 @@ public abstract class Item
     /// <summary>
     /// The name of this item.
     /// </summary>
-    protected string LocaliztionNameId;
+    protected string LocalizationNameId;
 
     /// <summary>
     /// The icon of this item.
@@ -76,7 +76,7 @@ public abstract class Item
             {
                 return OverrideName;
             }
-            return LocalizationData.GetIndexData(LocaliztionNameId, 0);
+            return LocalizationData.GetIndexData(LocalizationNameId, 0);
         }
     }
 
@@ -91,7 +91,7 @@ public abstract class Item
             {
                 return OverrideDescription;
             }
-            return LocalizationData.GetIndexData(LocaliztionNameId, 1);
+            return LocalizationData.GetIndexData(LocalizationNameId, 1);
         }
     }
 
@@ -127,7 +127,7 @@ public abstract class Item
     /// <summary>
     /// Casts this item. Designed for the new inventory implementation. Takes in an InventoryIcon.
     /// </summary>
-    public virtual IEnumerator NewInventoryCast(InventoryIcon targetIndex, Action castFinished)
+    public virtual IEnumerator NewInventoryCast(InventoryIcon icon, Action castFinished)
     {
         castFinished();
         yield break;

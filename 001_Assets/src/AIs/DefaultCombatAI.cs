@@ -34,10 +34,10 @@ public class DefaultCombatAI : CombatChallengeAI {
             abilityToUse = this.GetRandomAbility();
             if (!abilityToUse.CanAICast(this.Owner)) {
                 Debug.Log("Using default attack because " + abilityToUse.SpellName + " failed canCast");
-                abilityToUse = this.Owner.AttackAblity;
+                abilityToUse = this.Owner.AttackAbility;
             }
         } else {
-            abilityToUse = this.Owner.AttackAblity;
+            abilityToUse = this.Owner.AttackAbility;
         }
 
         if (abilityToUse != null) {

@@ -386,7 +386,7 @@ public class DialogSystem : InstancedMonoBehaviour<DialogSystem>
 			
 			//Play sound effect when showing a character
 			if(i % 3 == 0)
-				InstancedMonoBehaviour<SoundManager>.Instance.GetManager("TEXT").PlayClip("text_loop", 0.25f);
+				InstancedMonoBehaviour<SoundManager>.Instance.GetManager("TEXT").PlayClip("text_loop", SoundManager.EFFECT_SOUND);
 			
 			yield return new WaitForSeconds(delayPerCharacters);
 			i++;

@@ -205,9 +205,9 @@ public class ComicCamera : InstancedMonoBehaviour<ComicCamera>
 
     public void EnterChallengeFinish(float yPos, Action actionDone)
     {
-        ChallengeFinishedScreen ce = this.GetComponentInChildren<ChallengeFinishedScreen>();
-        ce.transform.localPosition = new Vector3(ce.transform.localPosition.x, yPos*2,
-            ce.transform.localPosition.z + 1);
+        ChallengeFinishedScreen finishedScreen = this.GetComponentInChildren<ChallengeFinishedScreen>();
+        finishedScreen.transform.localPosition = new Vector3(finishedScreen.transform.localPosition.x, yPos*2,
+            finishedScreen.transform.localPosition.z + 1);
         if (actionDone != null)
         {
             actionDone();

@@ -120,8 +120,8 @@ public class ExplorationCamera : MonoBehaviour
 		
 	}
 
-	float lastInputRenderActiveCheck = -1;
-	bool lastInputRenderActiveCheckValue;
+	float lastInputActiveCheck = -1;
+	bool lastInputActiveCheckValue;
 	public bool IsInputActive()
 	{
 		if (ForceDisabled)
@@ -129,24 +129,24 @@ public class ExplorationCamera : MonoBehaviour
 			return false;
 		}
 		
-		if(Time.time < lastInputRenderActiveCheck + .5f)
+		if(Time.time < lastInputActiveCheck + .5f)
 		{
-			return lastInputRenderActiveCheckValue;
+			return lastInputActiveCheckValue;
 		}
 		
-		lastInputRenderActiveCheck = Time.time - Random.value * 0.2f;
+		lastInputActiveCheck = Time.time - Random.value * 0.2f;
 
 		foreach(ComicWaypoint v in InputActiveAtWaypoints)
 		{
 			if(v == InstancedMonoBehaviour<ComicInputHandler>.Instance.CurrentWaypoint || v == InstancedMonoBehaviour<ComicInputHandler>.Instance.ToWaypoint)
 			{	
-				lastInputRenderActiveCheckValue = true;
+				lastInputActiveCheckValue = true;
 				
 				return true;
 			}
 		}
 
-		lastInputRenderActiveCheckValue = false;
+		lastInputActiveCheckValue = false;
 		
 		return false;
 	}

@@ -40,78 +40,78 @@ public class SendEmailScript : MonoBehaviour
 		yield return null;
 	}
 	
-	public IEnumerator SelectFormats(string format, int nmbr)
+	public IEnumerator SelectFormats(string format, int index)
 	{
-		SelectedFormats [nmbr] = format;
+		SelectedFormats [index] = format;
 		yield return null;
 	}
 
-	public IEnumerator SelectFormatsYes(string format, int nmbr)
+	public IEnumerator SelectFormatsYes(string format, int index)
 	{
 		ChoseYes = true;
-		SelectedFormats[nmbr] = format;
+		SelectedFormats[index] = format;
 		yield return null;
 	}
 
-	public IEnumerator SelectFormatsNo(string format, int nmbr)
+	public IEnumerator SelectFormatsNo(string format, int index)
 	{
 		ChoseYes = false;
-		SelectedFormats[nmbr] = format;
+		SelectedFormats[index] = format;
 		yield return null;
 	}
 
-    public IEnumerator SelectFormatsPrice0(string format, int nmbr)
+    public IEnumerator SelectFormatsPrice0(string format, int index)
     {
         Price[0] = true;
         Price[1] = false;
         Price[2] = false;
         Price[3] = false;
         Price[4] = false;
-        SelectedFormats[nmbr] = format;
+        SelectedFormats[index] = format;
         yield return null;
     }
 
-    public IEnumerator SelectFormatsPrice1(string format, int nmbr)
+    public IEnumerator SelectFormatsPrice1(string format, int index)
     {
         Price[1] = true;
         Price[0] = false;
         Price[2] = false;
         Price[3] = false;
         Price[4] = false;
-        SelectedFormats[nmbr] = format;
+        SelectedFormats[index] = format;
         yield return null;
     }
 
-    public IEnumerator SelectFormatsPrice2(string format, int nmbr)
+    public IEnumerator SelectFormatsPrice2(string format, int index)
     {
         Price[2] = true;
         Price[0] = false;
         Price[1] = false;
         Price[3] = false;
         Price[4] = false;
-        SelectedFormats[nmbr] = format;
+        SelectedFormats[index] = format;
         yield return null;
     }
 
-    public IEnumerator SelectFormatsPrice3(string format, int nmbr)
+    public IEnumerator SelectFormatsPrice3(string format, int index)
     {
         Price[3] = true;
         Price[0] = false;
         Price[1] = false;
         Price[2] = false;
         Price[4] = false;
-        SelectedFormats[nmbr] = format;
+        SelectedFormats[index] = format;
         yield return null;
     }
 
-    public IEnumerator SelectFormatsPrice4(string format, int nmbr)
+    public IEnumerator SelectFormatsPrice4(string format, int index)
     {
         Price[4] = true;
         Price[0] = false;
         Price[1] = false;
         Price[2] = false;
         Price[3] = false;
-        SelectedFormats[nmbr] = format;
+        SelectedFormats[index] = format;
         yield return null;
     }
 

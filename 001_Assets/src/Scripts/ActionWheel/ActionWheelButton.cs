@@ -20,7 +20,7 @@ public class ActionWheelButton : MonoBehaviour
             
             case "ITEMS":
 
-                InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("selectinventory", .25f);
+                InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("selectinventory", SoundManager.EFFECT_SOUND);
 
                 InstancedMonoBehaviour<ActionWheel>.Instance.DisplayItemActions();
 
@@ -29,7 +29,7 @@ public class ActionWheelButton : MonoBehaviour
             case "UPPER_1":
                 if (InstancedMonoBehaviour<ActionWheel>.Instance.MenuState == "MAIN")
                 {
-                    InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("selectspells", .25f);
+                    InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("selectspells", SoundManager.EFFECT_SOUND);
 
                     InstancedMonoBehaviour<ActionWheel>.Instance.DisplaySpellActions();
                 }
@@ -57,7 +57,7 @@ public class ActionWheelButton : MonoBehaviour
                     {
                         InstancedMonoBehaviour<ActionWheel>.Instance.Challenge.ActionSelected("DEFEND", InstancedMonoBehaviour<ActionWheel>.Instance.Target);
 
-                        InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("selectdefend", .25f);
+                        InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("selectdefend", SoundManager.EFFECT_SOUND);
 
                         InstancedMonoBehaviour<ActionWheel>.Instance.HideInstant();
                     }
@@ -75,7 +75,7 @@ public class ActionWheelButton : MonoBehaviour
 
                 if (InstancedMonoBehaviour<ActionWheel>.Instance.MenuState == "MAIN")
                 {
-                    InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("selectattack", .25f);
+                    InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("selectattack", SoundManager.EFFECT_SOUND);
 
                     InstancedMonoBehaviour<ActionWheel>.Instance.Challenge.ActionSelected("ATTACK", InstancedMonoBehaviour<ActionWheel>.Instance.Target);
                     

@@ -401,8 +401,7 @@ public class CombatChallenge : Challenge
                         {
                             Ray ray = Camera.ScreenPointToRay(Input.mousePosition);
                             RaycastHit hit;
-                            bool didHit = Physics.Raycast(ray, out hit, 50f);
-                            if (didHit)
+                            if (Physics.Raycast(ray, out hit, 50f))
                             {
                                 GameObject hoveredObj = hit.collider.gameObject;
                                 CombatChallengeEntity target = hoveredObj.GetComponent<CombatChallengeEntity>();
@@ -436,8 +435,8 @@ public class CombatChallenge : Challenge
                 {
                     currentContext.Reset();
                 }
-                bool noMemberies = Entities.FindAll(x => x.IsAlive && x.IsAI).Count <= 0;
-                if (noMemberies)
+                bool allAIDead = Entities.FindAll(x => x.IsAlive && x.IsAI).Count <= 0;
+                if (allAIDead)
                 {
                     Debug.Log("ALL AI DEAD");
                     ChallengeScripts.ForEach(x => x.AllAIDead());
@@ -485,7 +484,7 @@ public class CombatChallenge : Challenge
         State = CombatChallengeState.AI_TURN_INIT;
     }
 
-    private void HandleEntityClickedNoContect(CombatChallengeEntity target)
+    private void HandleEntityClickedNoContext(CombatChallengeEntity target)
     {
         if (ActiveEntity == target)
         {
@@ -502,8 +501,7 @@ public class CombatChallenge : Challenge
             abilityId = AbilityData.ADEFEND;
         }
 
-        AbilityContext context = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(abilityId).GetContext(ActiveEntity);
-        currentContext = context;
+        currentContext = InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(abilityId).GetContext(ActiveEntity);
         currentContext.Challenge = this;
         currentContext.Caster = ActiveEntity;
 
@@ -528,7 +526,7 @@ public class CombatChallenge : Challenge
         {
             if (currentContext == null && InputEnabled)
             {
-                HandleEntityClickedNoContect(combatChallengeEntity);
+                HandleEntityClickedNoContext(combatChallengeEntity);
             }
             else
             {
@@ -651,17 +649,17 @@ public class CombatChallenge : Challenge
         {
             State = CombatChallengeState.PLAYER_TURN;
         }
-        bool print = true;
+        bool canExecute = true;
 
         foreach (ChallengeScript script in ChallengeScripts)
         {
             if (!script.ExecutingContext(abilityContext))
             {
-                print = false;
+                canExecute = false;
             }
         }
 
-        if (print)
+        if (canExecute)
         {
             abilityContext.Execute(OnFinishedAbility);
         }
@@ -707,12 +705,12 @@ public class CombatChallenge : Challenge
         isPaused = false;
     }
 
-    public List<CombatChallengeEntity> GetAllies(CombatChallengeEntity getTarget, bool mustBeAlive = true)
+    public List<CombatChallengeEntity> GetAllies(CombatChallengeEntity entity, bool mustBeAlive = true)
     {
         List<CombatChallengeEntity> entities = new List<CombatChallengeEntity>();
         foreach (CombatChallengeEntity e in Entities)
         {
-            if (e.IsAI == getTarget.IsAI)
+            if (e.IsAI == entity.IsAI)
             {
                 if (mustBeAlive && !e.IsAlive)
                 {

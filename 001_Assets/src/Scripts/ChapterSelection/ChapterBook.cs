@@ -27,9 +27,9 @@ public class ChapterBook : MonoBehaviour {
 	{
 		if (CompletedLabel != null)
 		{
-			var s = P31Prefs.getInt("STAGE_" + Chapter);
+			var stage = P31Prefs.getInt("STAGE_" + Chapter);
 			
-			CompletedLabel.gameObject.SetActive(s == CompletedAtStage);
+			CompletedLabel.gameObject.SetActive(stage == CompletedAtStage);
 		}
 	}
 	
@@ -43,9 +43,9 @@ public class ChapterBook : MonoBehaviour {
 		
 		if (CompletedLabel != null)
 		{
-			var s = P31Prefs.getInt("STAGE_" + Chapter);
+			var stage = P31Prefs.getInt("STAGE_" + Chapter);
 			
-			var completed = s == CompletedAtStage;
+			var completed = stage == CompletedAtStage;
 			
 			if (completed)
 			{
@@ -61,7 +61,7 @@ public class ChapterBook : MonoBehaviour {
 		
 		if (scene != string.Empty)
 		{
-			NGUITools.PlaySound(SoundToPlay, 0.25f);
+			NGUITools.PlaySound(SoundToPlay, SoundManager.EFFECT_SOUND);
 			
 			InstancedMonoBehaviour<ChapterSelectionMenuHandler>.Instance.LoadingLabel.text = LocalizationData.GetData("LoadingChapter");
 			

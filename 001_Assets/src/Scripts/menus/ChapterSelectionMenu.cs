@@ -32,22 +32,22 @@ public class ChapterSelectionMenu : InstancedMonoBehaviour<ChapterSelectionMenu>
 		
 		if (P31Prefs.hasKey("SideQuestCompleted"))
 		{
-			var i = PlayerPrefsX.GetIntArray("SideQuestCompleted");
+			var result = PlayerPrefsX.GetIntArray("SideQuestCompleted");
 			
 			P31Prefs.removeObjectForKey("SideQuestCompleted");
 			
-			StartCoroutine(SideQuestCompleted(i));
+			StartCoroutine(SideQuestCompleted(result));
 		}
 		else  UpdateGUI();
 	}
 	
 	
-	IEnumerator SideQuestCompleted(int[] i)
+	IEnumerator SideQuestCompleted(int[] result)
 	{
-		// i: the side quest's id and whether each of its three objectives was completed
+		// result: the side quest's id and whether each of its three objectives was completed
 		SideQuests();
 		
-		var quest = System.Array.Find((SideQuestSelectionButton[])FindObjectsOfType(typeof(SideQuestSelectionButton)), x => x.Id == i[0]);
+		var quest = System.Array.Find((SideQuestSelectionButton[])FindObjectsOfType(typeof(SideQuestSelectionButton)), x => x.Id == result[0]);
 		
 		if (quest != null)
 		{
@@ -55,19 +55,19 @@ public class ChapterSelectionMenu : InstancedMonoBehaviour<ChapterSelectionMenu>
 			
 			PlayerInventory.Instance.LoadLevelData();
 			
-			for (int o = 0; o < 3; o++)
+			for (int objective = 0; objective < 3; objective++)
 			{
-				if (i[o + 1] == 0) continue;
+				if (result[objective + 1] == 0) continue;
 				
 				yield return new WaitForSeconds(1f);
 				
-				quest.Star[o].color = Color.white;
-				quest.GiveRewards(o);
+				quest.Star[objective].color = Color.white;
+				quest.GiveRewards(objective);
 			}
 		}
 		
 		var saved = new List<int>(PlayerPrefsX.GetIntArray("CompletedSideQuestData"));
-		saved.AddRange(i);
+		saved.AddRange(result);
 		PlayerPrefsX.SetIntArray("CompletedSideQuestData", saved.ToArray());
 		CompletedSideQuestData.LoadData();
 		

@@ -99,7 +99,7 @@ public class SceneScript_C1_10Challenges : SideQuestLevelScript
 
     public int ItemsUsed = 0;
 
-    void Observer_ItemUsed(Challenge arg1, Item arg2)
+    void Observer_ItemUsed(Challenge challenge, Item item)
     {
         this.ItemsUsed++;
     }

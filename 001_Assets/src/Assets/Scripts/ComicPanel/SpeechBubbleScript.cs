@@ -12,7 +12,7 @@ public class SpeechBubbleScript : MonoBehaviour
     public ComicWaypoint CurrentWaypoint;
     public ComicWaypoint SpeechBubbleWaypoint;
 
-    private GameObject InputHandler, CamCam;
+    private GameObject InputHandler, ComicCam;
 
     public UILabel TextLabel;
     public float InitialTextDelay;
@@ -29,7 +29,7 @@ public class SpeechBubbleScript : MonoBehaviour
     void Start()
     {
         InputHandler = GameObject.Find("Comic Input Handler");
-        CamCam = GameObject.FindGameObjectWithTag("ComicCam");
+        ComicCam = GameObject.FindGameObjectWithTag("ComicCam");
 
         var panel = GetComponent<UIPanel>();
         if(panel)

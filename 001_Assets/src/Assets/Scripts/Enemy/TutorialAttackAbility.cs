@@ -31,10 +31,10 @@ public class TutorialAttackAbility : EnemyAttackAbility
 
             float preHitPercent = 0f;
             //if it has a HitEvent-timing component apply its-time
-            CombatChallengeEntityAnimationData hitTime = caster.GetComponent<CombatChallengeEntityAnimationData>();
-            if (hitTime != null)
+            CombatChallengeEntityAnimationData animationData = caster.GetComponent<CombatChallengeEntityAnimationData>();
+            if (animationData != null)
             {
-                preHitPercent = hitTime.GetAttackDelay(0);
+                preHitPercent = animationData.GetAttackDelay(0);
             }
             float postHitPercent = 1f - preHitPercent;
 
@@ -96,10 +96,10 @@ public class TutorialAttackAbility : EnemyAttackAbility
 
             float preHitPercent = 0f;
             //if it has a HitEvent-timing component apply its-time
-            CombatChallengeEntityAnimationData hitTime = caster.GetComponent<CombatChallengeEntityAnimationData>();
-            if (hitTime != null)
+            CombatChallengeEntityAnimationData animationData = caster.GetComponent<CombatChallengeEntityAnimationData>();
+            if (animationData != null)
             {
-                preHitPercent = hitTime.GetAttackDelay(0);
+                preHitPercent = animationData.GetAttackDelay(0);
             }
             float postHitPercent = 1f - preHitPercent;
 

@@ -37,12 +37,12 @@ public class ActionWheel : InstancedMonoBehaviour<ActionWheel>
         HideInstant();
     }
    
-    public void InitializeOnUnitAndAndDisplayIfNew(UpdatedCombatChallengeEntity target, UpdatedCombatChallenge challenge)
+    public void InitializeOnUnitAndDisplayIfNew(UpdatedCombatChallengeEntity target, UpdatedCombatChallenge challenge)
     {
         Challenge = challenge;
         if(target.ActionsLeft <= 0)
         {
-            InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("choice_wrong", 0.25f);
+            InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("choice_wrong", SoundManager.EFFECT_SOUND);
             HideInstant();
             return;
         }
@@ -306,14 +306,14 @@ public class ActionWheel : InstancedMonoBehaviour<ActionWheel>
         }
         else
         {
-            var viewport = Challenge.ViewportCamera.transform.parent.GetComponent<CameraLock>();
+            var cameraLock = Challenge.ViewportCamera.transform.parent.GetComponent<CameraLock>();
 
             float horbasesize = 4.0f / 3.0f;
 
             float nowsize = (float)Screen.width / (float)Screen.height;
             float mod = horbasesize / nowsize;
 
-            Vector3 topleftlockpos = InstancedMonoBehaviour<ComicCamera>.Instance.camera.WorldToViewportPoint(viewport.TopLeftLock.transform.position)
+            Vector3 topleftlockpos = InstancedMonoBehaviour<ComicCamera>.Instance.camera.WorldToViewportPoint(cameraLock.TopLeftLock.transform.position)
                 + new Vector3(-(1.0f - mod) / 2.0f, 0.0f, 0.0f);
 
 
@@ -422,23 +422,23 @@ public class ActionWheel : InstancedMonoBehaviour<ActionWheel>
 
 
             InfoBox.SetActive(over);
-            var posnot = actionWheelButton.transform.position + Vector3.up * 0.15f;
-            posnot.x = posnot.x - 0.15f;
+            var infoBoxPos = actionWheelButton.transform.position + Vector3.up * 0.15f;
+            infoBoxPos.x = infoBoxPos.x - 0.15f;
 
             UISprite sprite = InfoBox.GetComponentInChildren<UISprite>();
-            InfoBox.transform.position = posnot;
+            InfoBox.transform.position = infoBoxPos;
             float finx = InfoBox.transform.localPosition.x + sprite.width / 4.0f;
             float finy = InfoBox.transform.localPosition.y + sprite.height / 4.0f;
-            posnot = InfoBox.transform.localPosition;
+            infoBoxPos = InfoBox.transform.localPosition;
             if(finx >= Screen.width)
             {
-                posnot.x -= finx - Screen.width;
+                infoBoxPos.x -= finx - Screen.width;
             }
-            if(posnot.x < 0)
+            if(infoBoxPos.x < 0)
             {
-                posnot.x = 0;
+                infoBoxPos.x = 0;
             }
-            InfoBox.transform.localPosition = posnot;
+            InfoBox.transform.localPosition = infoBoxPos;
         }
         else
         {

@@ -39,7 +39,7 @@ public class SummonShieldAbility : Ability
 			taltarenEntity.EnableSword(TaltarenEntity.TaltarenWeaponState.CRYSTAL_SHIELD);
 			combatChallengeEntity.PlayAnimation("Summon(Shield)", false, 0f, false, false, PlayMode.StopSameLayer, QueueMode.CompleteOthers);
 			
-			CrystalShieldBuff crystalSwordBuff =
+			CrystalShieldBuff crystalShieldBuff =
 				BaseBuff.ApplyBuff<CrystalShieldBuff>(combatChallengeEntity, combatChallengeEntity);
 			
 			combatChallengeEntity.PlayIdleAnimation(true, true, .1f, false, PlayMode.StopSameLayer, QueueMode.CompleteOthers);

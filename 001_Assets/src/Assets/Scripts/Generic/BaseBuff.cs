@@ -180,9 +180,9 @@ public class BaseBuff : MonoBehaviour
     /// <summary>
     ///     Add extra duration to the buff. Won't go past the buff's original duration.
     /// </summary>
-    /// <param name="turnd">Amount to add</param>
-    public void AddDuration(int turnd)
+    /// <param name="turns">Amount to add</param>
+    public void AddDuration(int turns)
     {
-        currentDuration -= turnd;
+        currentDuration -= turns;
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class HitWeakspotBuff : BaseBuff {
 
-    private int value;
+    private int defenseReduction;
 
     /// <summary>
     ///     Buff icon
@@ -30,12 +30,12 @@ public class HitWeakspotBuff : BaseBuff {
         base.Applied(to, by);
         int ogDef = to.EntityStats.Defense;
         int defChange = ogDef / 2;
-        value = defChange;
-        to.EntityStats.Defense -= value;
+        defenseReduction = defChange;
+        to.EntityStats.Defense -= defenseReduction;
     }
 
     protected override void Removed()
     {
-        AppliedTo.EntityStats.Defense += value;
+        AppliedTo.EntityStats.Defense += defenseReduction;
     }
 }

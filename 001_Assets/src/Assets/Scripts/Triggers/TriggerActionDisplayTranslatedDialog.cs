@@ -54,7 +54,7 @@ public class TriggerActionDisplayTranslatedDialog : GenericTriggerAction
     [ContextMenu("Fix String Lengths")]
     void FixStringLengths()
     {
-        string result = DialogSystem.FixString(DialogEntriesEnglish[0].Text, 35, 41);
+        string result = DialogSystem.FixString(DialogEntriesEnglish[0].Text);
         Debug.Log(result);
     }
 }

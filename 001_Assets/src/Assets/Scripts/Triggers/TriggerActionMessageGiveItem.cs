@@ -60,13 +60,13 @@ public class TriggerActionMessageGiveItem : GenericTriggerAction
 
         if (MessageDelay <= 0)
         {
-            SoundManager.PlaySound("UI", PlayClipOnItemGiven, 0.25f);
+            SoundManager.PlaySound("UI", PlayClipOnItemGiven, SoundManager.EFFECT_SOUND);
         }
         else
         {
             LAHelpers.ExecuteIn(MessageDelay, () =>
             {
-                SoundManager.PlaySound("UI", PlayClipOnItemGiven, 0.25f);
+                SoundManager.PlaySound("UI", PlayClipOnItemGiven, SoundManager.EFFECT_SOUND);
             });
         }
     }

@@ -39,7 +39,7 @@ public class InfoBox : InstancedMonoBehaviour<InfoBox>
         Label.text = message;
 
         TweenAlpha.Begin(Panel.gameObject, 0.25f / speed, 1);
-        iTween.ValueTo(gameObject, iTween.Hash("from", (int)0, "to", (int)700, "onupdate", "UpdateWidth", "time", 0.2f/speed));
+        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 700, "onupdate", "UpdateWidth", "time", 0.2f/speed));
         UpdateHeight(100);
 
         LAHelpers.ExecuteIn(2f/speed, delegate
@@ -47,7 +47,7 @@ public class InfoBox : InstancedMonoBehaviour<InfoBox>
             //fade out
             TweenAlpha.Begin(Panel.gameObject, 0.1f/speed, 0);
             UpdateWidth(700);
-            iTween.ValueTo(gameObject, iTween.Hash("from", (int)100, "to", (int)0, "onupdate", "UpdateHeight", "time", 0.1f/speed));
+            iTween.ValueTo(gameObject, iTween.Hash("from", 100, "to", 0, "onupdate", "UpdateHeight", "time", 0.1f/speed));
         });
 
         LAHelpers.ExecuteIn(2.5f / speed, delegate

@@ -168,7 +168,7 @@ public class TutorialBox : InstancedMonoBehaviour<TutorialBox>
         UpdateButtons();
         TweenAlpha.Begin(Panel.gameObject, 0.5f, 1);
 
-        InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip(PlaySoundOnOpen, 0.25f);
+        InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip(PlaySoundOnOpen, SoundManager.EFFECT_SOUND);
     }
 
     public void StartTutorialEntry(string id, out bool played)
@@ -197,7 +197,7 @@ public class TutorialBox : InstancedMonoBehaviour<TutorialBox>
         UpdateButtons();
         TweenAlpha.Begin(Panel.gameObject, 0.5f, 1);
 
-        InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip(PlaySoundOnOpen, 0.25f);
+        InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip(PlaySoundOnOpen, SoundManager.EFFECT_SOUND);
     }
 
     void UpdateWidth(float value)

@@ -70,7 +70,7 @@ public class InventoryMenuScreen : InstancedMonoBehaviour<InventoryMenuScreen>
 	
 	public void EquipItemFromSlot(int fromSlot, int toSlot)
 	{
-		InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("inventory_item_equip", 0.25f);
+		InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("inventory_item_equip", SoundManager.EFFECT_SOUND);
 		
 		InstancedMonoBehaviour<PlayerInventory>.Instance.EquipItemBySlotIndex(fromSlot, toSlot);
 		UpdateInventoryItems();
@@ -148,7 +148,7 @@ public class InventoryMenuScreen : InstancedMonoBehaviour<InventoryMenuScreen>
 			lastUsed++;
 	}
 	
-	public void SetDescription(Item i)
+	public void SetDescription(Item item)
 	{
 	}
 	

@@ -61,13 +61,13 @@ public class Journal : MonoBehaviour {
 		
 		for(int i = 0; i < maxEntries; i++)
 		{
-			GameObject field = (GameObject)Instantiate(EntryButtonPrefab);
+			GameObject entryButton = (GameObject)Instantiate(EntryButtonPrefab);
 			
-			field.GetComponentInChildren<UILabel>().text = "Test" + i;
+			entryButton.GetComponentInChildren<UILabel>().text = "Test" + i;
 			
-			Transform t = field.transform;
+			Transform t = entryButton.transform;
 			t.parent = entryList.transform;
-			t.localPosition = baseEntryButtonPosition + Vector3.up * ((float)-i)*buttonDistance;
+			t.localPosition = baseEntryButtonPosition + Vector3.up * -i * buttonDistance;
 			t.localScale = Vector3.one;	
 			t.GetComponentInChildren<UISprite>().enabled = false;
 			
@@ -178,9 +178,9 @@ public class Journal : MonoBehaviour {
 			picture.gameObject.SetActive(false);
 		}
 		
-		var baBoundsEx = NGUIMath.CalculateRelativeWidgetBounds(entryText.transform);
-		entryText.GetComponent<BoxCollider>().size = baBoundsEx.size;
-		entryText.GetComponent<BoxCollider>().center = baBoundsEx.center;
+		var textBounds = NGUIMath.CalculateRelativeWidgetBounds(entryText.transform);
+		entryText.GetComponent<BoxCollider>().size = textBounds.size;
+		entryText.GetComponent<BoxCollider>().center = textBounds.center;
 		
 		entryText.transform.localPosition = _textFieldStartPos;
 	}

@@ -49,22 +49,22 @@ public class MenuScreenHandler : InstancedMonoBehaviour<MenuScreenHandler>
 		ToggleOrHideMenu(menu, ExitMenu);
 	}
 	
-	void ToggleOrHideMenu(GameObject menu, GameObject menua)
+	void ToggleOrHideMenu(GameObject menu, GameObject screen)
 	{
-		if(menu == menua)
+		if(menu == screen)
 		{
 			if(menu.gameObject.activeSelf)
-				menua.SendMessage("Hide", SendMessageOptions.DontRequireReceiver);	
+				screen.SendMessage("Hide", SendMessageOptions.DontRequireReceiver);	
 			
-			menua.gameObject.SetActive(!menua.gameObject.activeSelf);
+			screen.gameObject.SetActive(!screen.gameObject.activeSelf);
 			
 			if(menu.gameObject.activeSelf)
-				menua.SendMessage("Display", SendMessageOptions.DontRequireReceiver);
+				screen.SendMessage("Display", SendMessageOptions.DontRequireReceiver);
 		}
 		else
 		{
-			menua.SendMessage("Hide", SendMessageOptions.DontRequireReceiver);
-			menua.gameObject.SetActive(false);
+			screen.SendMessage("Hide", SendMessageOptions.DontRequireReceiver);
+			screen.gameObject.SetActive(false);
 		}
 		
 		

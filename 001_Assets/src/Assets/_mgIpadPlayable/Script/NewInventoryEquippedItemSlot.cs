@@ -10,11 +10,11 @@ public class NewInventoryEquippedItemSlot : MonoBehaviour
 	
 	bool mIsDragging = false;
 	
-	public void Initialize(Item i)
+	public void Initialize(Item item)
 	{
-		Item = i;
+		Item = item;
 		
-		Sprite.spriteName = i.SecondaryIconName;
+		Sprite.spriteName = item.SecondaryIconName;
 		Sprite.MakePixelPerfect();
 		
 		Sprite.gameObject.SetActive(true);

@@ -50,9 +50,9 @@ public class TeamMenuScreen : MonoBehaviour
 		UpdateActiveTab();
 	}	
 	
-	void SelectCharacter(string p)
+	void SelectCharacter(string direction)
 	{
-		if(p == "Next")
+		if(direction == "Next")
 			SelectedCharacterIndex = (SelectedCharacterIndex + 1) % InstancedMonoBehaviour<PlayerTeam>.Instance.GetAllCharacters().Length;
 		else
 		{

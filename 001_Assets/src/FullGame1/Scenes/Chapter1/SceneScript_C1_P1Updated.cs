@@ -472,7 +472,7 @@ public class SceneScript_C1_P1Updated : LevelScript
 
     private IEnumerator LearnCheerChain()
     {
-        SoundManager.PlaySound("UI", this.ClipOnLearnCheer, 0.25f);
+        SoundManager.PlaySound("UI", this.ClipOnLearnCheer, SoundManager.EFFECT_SOUND);
         InstancedMonoBehaviour<InfoBox>.Instance.AddLocalizedMessageToQueue("SkillLearn_Cheer");
         yield break;
     }

@@ -435,11 +435,11 @@ public class ComicInputHandler : InstancedMonoBehaviour<ComicInputHandler>
         ComicWaypoint wp = null;
         if (t == null)
         {
-            foreach (ComicWaypoint composite in FindObjectsOfType(typeof(ComicWaypoint)))
+            foreach (ComicWaypoint candidate in FindObjectsOfType(typeof(ComicWaypoint)))
             {
-                if (composite.name == wpName)
+                if (candidate.name == wpName)
                 {
-                    wp = composite; break;
+                    wp = candidate; break;
                 }
             }
         }

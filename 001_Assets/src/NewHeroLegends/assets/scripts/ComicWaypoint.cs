@@ -57,7 +57,7 @@ public class ComicWaypoint : MonoBehaviour
     }
 
     [ContextMenu("Create Event Base")]
-    void RenameAndSetWaypoint()
+    void CreateEventBase()
     {
         ComicWaypoint parentWp = transform.parent.GetComponentInChildren<ComicWaypoint>();
         GameObject go = new GameObject("Comic Event - " + name);

@@ -237,7 +237,7 @@ public class ChallengeClearedMenuScreen : InstancedMonoBehaviour<ChallengeCleare
 		if (gotItem)
 		{
             Debug.Log("Playing sound: get_item");
-			InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("get_item", 0.25f);
+			InstancedMonoBehaviour<SoundManager>.Instance.GetManager("UI").PlayClip("get_item", SoundManager.EFFECT_SOUND);
 		}
 		iTween.PunchScale(ItemIconSprite.gameObject, Vector3.one, 0.75f);
 		ItemIconSprite.alpha = 1;

@@ -76,12 +76,12 @@ public class ChallengeGUI : InstancedMonoBehaviour<ChallengeGUI>
 		{
 			IsAdventureModeChallenge = true;
 			GameObject adventureLock = GameObject.Find("Adventure GUILock");
-			CameraLockObject cameraLock1 = adventureLock.GetComponent<CameraLockObject>();
+			CameraLockObject adventureCameraLock = adventureLock.GetComponent<CameraLockObject>();
 			SpiritBar.SetSpirit(InstancedMonoBehaviour<PlayerInventory>.Instance.CurrentSpirit, true);
 			
 			if (LAHelpers.Contains(enabledFeatures, CombatChallengeGUIEnabledFeatures.PLAYER_HEALTH))
 			{
-				FriendlyHealthbarAnchor.Target = cameraLock1.HealthLock.transform;
+				FriendlyHealthbarAnchor.Target = adventureCameraLock.HealthLock.transform;
 
 				foreach (var bar in PlayerHealthBars)
 				{
@@ -101,10 +101,10 @@ public class ChallengeGUI : InstancedMonoBehaviour<ChallengeGUI>
 			}
 			
 			if (LAHelpers.Contains(enabledFeatures, CombatChallengeGUIEnabledFeatures.ENEMY_HEALTH))
-				EnemyHealthbarAnchor.Target = cameraLock1.EnemyHealthLock.transform;
+				EnemyHealthbarAnchor.Target = adventureCameraLock.EnemyHealthLock.transform;
 			
 			if (LAHelpers.Contains(enabledFeatures, CombatChallengeGUIEnabledFeatures.SPIRIT))
-				SpiritBarAnchor.Target = cameraLock1.EnemyHealthLock.transform;
+				SpiritBarAnchor.Target = adventureCameraLock.EnemyHealthLock.transform;
 			
 			Debug.Log("CHALLENGE GUI");
 		}
@@ -192,8 +192,8 @@ public class ChallengeGUI : InstancedMonoBehaviour<ChallengeGUI>
 			float advARatio = ((float)Screen.width / (float)Screen.height);
 
 			float advWidthAdjustIfNeeded = advORatio/advARatio;
-			Camera cameraLock = GameObject.Find("AdvCam").camera;
-            Vector3 advViewportPos = cameraLock.WorldToViewportPoint(target.position);
+			Camera adventureCamera = GameObject.Find("AdvCam").camera;
+            Vector3 advViewportPos = adventureCamera.WorldToViewportPoint(target.position);
 			Vector2 advDiff = new Vector2(advViewportPos.x, advViewportPos.y) - new Vector2(0.5f, 0.5f);
             
             return advDiff;
@@ -204,8 +204,8 @@ public class ChallengeGUI : InstancedMonoBehaviour<ChallengeGUI>
 
 		float widthAdjustIfNeeded = oRatio / aRatio;
 
-		Vector3 topLeftPos = (ComicCamera.Instance.camera.WorldToViewportPoint(target.position));
-		Vector2 diff = new Vector2(topLeftPos.x, topLeftPos.y) - new Vector2(0.5f, 0.5f);
+		Vector3 viewportPos = (ComicCamera.Instance.camera.WorldToViewportPoint(target.position));
+		Vector2 diff = new Vector2(viewportPos.x, viewportPos.y) - new Vector2(0.5f, 0.5f);
         
 		return diff;
     }

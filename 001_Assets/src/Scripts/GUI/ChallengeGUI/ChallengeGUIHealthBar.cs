@@ -62,7 +62,7 @@ public class ChallengeGUIHealthBar : MonoBehaviour
 		if (TargetEntity != null && TargetEntity.ActionsLeft > 0 && TargetEntity.OnPlayerTeam)
 		{
 				//if we're on player team we can target them
-				InstancedMonoBehaviour<ActionWheel>.Instance.InitializeOnUnitAndAndDisplayIfNew(TargetEntity, InstancedMonoBehaviour<ActionWheel>.Instance.Challenge);			
+				InstancedMonoBehaviour<ActionWheel>.Instance.InitializeOnUnitAndDisplayIfNew(TargetEntity, InstancedMonoBehaviour<ActionWheel>.Instance.Challenge);			
 		}
 	}
 

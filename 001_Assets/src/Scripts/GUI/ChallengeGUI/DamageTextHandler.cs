@@ -6,15 +6,15 @@ public class DamageTextHandler : InstancedMonoBehaviour<DamageTextHandler>
 
     public void DisplayText(UpdatedCombatChallengeEntity target, string text, Color color, float scale = 1)
     {
-        DamageText text1 = LAHelpers.Instantiate<DamageText>(this, DamageTextPrefab, gameObject, Vector3.zero);
-        text1.Text.text = text;
-        text1.Text.color = color;
+        DamageText damageText = LAHelpers.Instantiate<DamageText>(this, DamageTextPrefab, gameObject, Vector3.zero);
+        damageText.Text.text = text;
+        damageText.Text.color = color;
 
-		text1.transform.localScale *= scale;
+		damageText.transform.localScale *= scale;
 
-		text1.Anchor.relativeOffset = InstancedMonoBehaviour<ChallengeGUI>.Instance.GetCenterAnchorPosition(target.Center.transform);
-        iTween.MoveBy(text1.gameObject, iTween.Hash("amount", Vector3.up * 0.1f, "time", 1f, "islocal", true));
-        TweenAlpha.Begin(text1.Text.gameObject, 2f, 0);
-        Destroy(text1.gameObject, 2.2f);
+		damageText.Anchor.relativeOffset = InstancedMonoBehaviour<ChallengeGUI>.Instance.GetCenterAnchorPosition(target.Center.transform);
+        iTween.MoveBy(damageText.gameObject, iTween.Hash("amount", Vector3.up * 0.1f, "time", 1f, "islocal", true));
+        TweenAlpha.Begin(damageText.Text.gameObject, 2f, 0);
+        Destroy(damageText.gameObject, 2.2f);
     }
 }

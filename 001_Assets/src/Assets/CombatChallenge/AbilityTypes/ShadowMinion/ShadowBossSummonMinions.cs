@@ -17,24 +17,24 @@ public class ShadowBossSummonMinions : Ability
         Debug.Log("Boss summoning minion");
         context.NewCaster.PlayAnimation("Summon Minions", false, 0.1f);
         context.NewCaster.PlayIdleAnimation(true, true, 0.3f, false);
-        var shadowBossMinion = context.NewCaster.GetComponent<ShadowBossSpawnPoints>();
-        if (shadowBossMinion)
+        var spawnPoints = context.NewCaster.GetComponent<ShadowBossSpawnPoints>();
+        if (spawnPoints)
         {
-            for (int i = shadowBossMinion.SummonedMinions.Count - 1; i >= 0; i--)
+            for (int i = spawnPoints.SummonedMinions.Count - 1; i >= 0; i--)
             {
-                if (shadowBossMinion.SummonedMinions[i] == null || !shadowBossMinion.SummonedMinions[i].Alive)
+                if (spawnPoints.SummonedMinions[i] == null || !spawnPoints.SummonedMinions[i].Alive)
                 {
-                    if (shadowBossMinion.SummonedMinions[i] != null)
+                    if (spawnPoints.SummonedMinions[i] != null)
                     {
-                        shadowBossMinion.SummonedMinions[i].gameObject.SetActive(false);
+                        spawnPoints.SummonedMinions[i].gameObject.SetActive(false);
                     }
-                    shadowBossMinion.SummonedMinions.RemoveAt(i);
+                    spawnPoints.SummonedMinions.RemoveAt(i);
                 }
             }
             List<Transform> validSpots = new List<Transform>();
-            foreach (var spot in shadowBossMinion.SummoningSpots)
+            foreach (var spot in spawnPoints.SummoningSpots)
             {
-                var shadowMinion = shadowBossMinion.SummonedMinions.Find(x => x.SummonedAt == spot);
+                var shadowMinion = spawnPoints.SummonedMinions.Find(x => x.SummonedAt == spot);
                 if (shadowMinion == null)
                 {
                     Debug.Log(spot.name + " is open");
@@ -49,11 +49,11 @@ public class ShadowBossSummonMinions : Ability
             var choice = ExtRandom<Transform>.Choice(validSpots);
             if (choice != null)
             {
-                var m = (UpdatedCombatChallengeEntity_SummonedShadowMinion)Instantiate(ShadowMinionPrefab, choice.transform.position, choice.transform.rotation);
-                m.ActionsLeft = 0;
-                m.SummonedAt = choice;
-                shadowBossMinion.SummonedMinions.Add(m);
-                ((UpdatedCombatChallenge) context.Challenge).AddEntity(m);
+                var minion = (UpdatedCombatChallengeEntity_SummonedShadowMinion)Instantiate(ShadowMinionPrefab, choice.transform.position, choice.transform.rotation);
+                minion.ActionsLeft = 0;
+                minion.SummonedAt = choice;
+                spawnPoints.SummonedMinions.Add(minion);
+                ((UpdatedCombatChallenge) context.Challenge).AddEntity(minion);
             }
 
         }

@@ -11,8 +11,8 @@ public class SetColliderState : ComicPanelEvent
         Collider.enabled = State;
         if (State)
         {
-            var tag = Collider.gameObject.GetComponent<UIButton>();
-            if (tag) tag.SendMessage("OnEnable", SendMessageOptions.DontRequireReceiver);
+            var button = Collider.gameObject.GetComponent<UIButton>();
+            if (button) button.SendMessage("OnEnable", SendMessageOptions.DontRequireReceiver);
         }
         Finish();
     }

@@ -50,7 +50,7 @@ public class SpeechBubbleEvent : ComicPanelEvent
         {
             if (finishInstantly) break;
 
-            if (i % 3 == 0) SoundManager.Instance.GetManager("TEXT").PlayClip("text_loop", 0.25f);
+            if (i % 3 == 0) SoundManager.Instance.GetManager("TEXT").PlayClip("text_loop", SoundManager.EFFECT_SOUND);
             if(i >= text.Length) break;
 
             if (text[i] == ' ') continue;

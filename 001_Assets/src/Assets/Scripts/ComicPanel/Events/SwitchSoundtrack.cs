@@ -5,7 +5,7 @@ public class SwitchSoundtrack : ComicPanelEvent
     public AudioClip Clip;
     public bool Fade;
     public float StartTime;
-    public float Volume = .1f;
+    public float Volume = SoundManager.MUSIC_VOLUME;
 
     public override void Execute()
     {

@@ -265,8 +265,8 @@ public class CombatChallengeEntity : MonoBehaviour {
 
         PlayHitSound();
 
-        int spiritLoss = 1;
-        PlayerInventory.Instance.GainSpirit( spiritLoss );
+        int spiritGained = 1;
+        PlayerInventory.Instance.GainSpirit( spiritGained );
 
         if ( IsStunned ) {
             StunEnded( true );
@@ -510,9 +510,9 @@ public class CombatChallengeEntity : MonoBehaviour {
     #region Combat Utility
 
     public void ExecuteProtection( Vector3 from ) {
-        ProtectBuff buffer = (ProtectBuff)GetBuffs().Find( x => x is ProtectBuff );
-        if ( buffer ) {
-            buffer.ExecuteProtect( from );
+        ProtectBuff protectBuff = (ProtectBuff)GetBuffs().Find( x => x is ProtectBuff );
+        if ( protectBuff ) {
+            protectBuff.ExecuteProtect( from );
         }
     }
 

@@ -34,7 +34,7 @@ public class CombatChallengeEntityCombatData : MonoBehaviour {
 
     public virtual int TakeDamage( CombatChallengeEntity by, int amount, DamageType damageType ) {
 
-        int reducedDamage = (int)( ( 1.0f - CalcuateDamageReduction() ) * amount * DamageTakenPercent );
+        int reducedDamage = (int)( ( 1.0f - CalculateDamageReduction() ) * amount * DamageTakenPercent );
 
         if ( damageType == DamageType.MAGIC ) {
             // magic doesnt respect damage reduction
@@ -70,7 +70,7 @@ public class CombatChallengeEntityCombatData : MonoBehaviour {
         return DamageFormula( this );
     }
 
-    public virtual float CalcuateDamageReduction() {
+    public virtual float CalculateDamageReduction() {
         return DefenseFormula( this );
     }
 

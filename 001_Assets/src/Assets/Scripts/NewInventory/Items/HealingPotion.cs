@@ -6,7 +6,7 @@ public class HealingPotion : Item
 	public HealingPotion()
 	{
 		TargetingType = global::TargetingType.FRIENDLY | global::TargetingType.ALIVE | global::TargetingType.SELF;
-		LocaliztionNameId = "Item_GreenPotion";
+		LocalizationNameId = "Item_GreenPotion";
 		IconName = "item_hp_potion_single";
 		SecondaryIconName = "potion_green";
 		UseButtonText = "Drink";
@@ -37,8 +37,7 @@ public class HealingPotion : Item
 			                                    PlayMode.StopAll, QueueMode.CompleteOthers);
 			SoundManager.PlaySound("SPELL", "potion", 1f);
 			
-			UpdatedCombatChallengeEntity entity = combatChallengeEntity;
-			entity.PlayIdleAnimation(true, true, 0.0f, false, PlayMode.StopSameLayer, QueueMode.CompleteOthers);
+			combatChallengeEntity.PlayIdleAnimation(true, true, 0.0f, false, PlayMode.StopSameLayer, QueueMode.CompleteOthers);
 		}
 		
 		if(used)

@@ -5,7 +5,7 @@ public class RevivePotion : Item
 {
 	public RevivePotion()
 	{
-		LocaliztionNameId = "Item_PurplePotion";
+		LocalizationNameId = "Item_PurplePotion";
 		IconName = "item_revive_potion_single";
 		SecondaryIconName = "potion_purple";
 		ItemParticleIndex = 1;

@@ -32,9 +32,9 @@ public class ComicChoiceButton : MonoBehaviour
             visibleObj.FadeIn();
 		}
 
-		foreach (var r in ObjectsToFadeOut)
+		foreach (var fadeOutObj in ObjectsToFadeOut)
 		{
-            r.FadeOut();
+            fadeOutObj.FadeOut();
 		}
 		
 		if(GiveTraits != Trait.TraitType.NONE)

@@ -205,7 +205,7 @@ public class PlayerCharacter : MonoBehaviour
             return 0;
         }
 
-        i = Traits[i].traitValue;
+        int traitValue = Traits[i].traitValue;
 
         if (Traits.Count <= 0)
         {
@@ -222,6 +222,6 @@ public class PlayerCharacter : MonoBehaviour
             return 0;
         }
 
-        return i / max;
+        return traitValue / max;
     }
 }

@@ -10,7 +10,7 @@ public class Openable : MonoBehaviour
 
 	private void Start()
 	{
-		if ((bool) OpenParticles)
+		if (OpenParticles)
 		{
 			OpenParticles.enableEmission = false;
 		}

@@ -34,19 +34,19 @@ public class SavedObjectsState : MonoBehaviour
 		}
 
         Debug.Log(saveArray[0]);
-        var o = 0;
-        for (int j = ObjectsToSave.Count; o < Openables.Count; ++j)
+        var openableIndex = 0;
+        for (int j = ObjectsToSave.Count; openableIndex < Openables.Count; ++j)
         {
             //Go save it
-            if (Openables[o])
+            if (Openables[openableIndex])
             {
-                saveArray[j] = Openables[o].IsOpen;
+                saveArray[j] = Openables[openableIndex].IsOpen;
             }
             else
             {
                 saveArray[j] = false;
             }
-            ++o;
+            ++openableIndex;
         }
         string message = saveArray.Aggregate(string.Empty, (current, b) => current + b + " ");
 	    PlayerPrefsX.SetBoolArray(UniqueIdentifier, saveArray);
@@ -72,15 +72,15 @@ public class SavedObjectsState : MonoBehaviour
 			}
 		}
 
-        var z = 0;
-        for (var j = ObjectsToSave.Count; z < Openables.Count; ++j)
+        var openableIndex = 0;
+        for (var j = ObjectsToSave.Count; openableIndex < Openables.Count; ++j)
         {
-            if (Openables[z] && saveArray[j])
+            if (Openables[openableIndex] && saveArray[j])
             {
-                Openables[z].Open();
-                Openables[z].GetComponent<TriggerBase>().Enabled = false;
+                Openables[openableIndex].Open();
+                Openables[openableIndex].GetComponent<TriggerBase>().Enabled = false;
             }
-            ++z;
+            ++openableIndex;
         }
 	}
 }

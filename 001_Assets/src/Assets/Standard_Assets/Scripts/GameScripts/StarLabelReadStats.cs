@@ -19,23 +19,23 @@ public class StarLabelReadStats : MonoBehaviour
 			PlayerCharacter player = PlayerTeam.Instance.GetCharacter(CharacterToUse);
 			if (player != null)
 			{
-				var text = 0;
+				var value = 0;
 				switch (Stat)
 				{
 				case StatToRead.STRENGTH:
-					text = player.CombatChallengeData.Strength;
+					value = player.CombatChallengeData.Strength;
 					break;
 				case StatToRead.SPEED:
-					text = player.CombatChallengeData.Speed;
+					value = player.CombatChallengeData.Speed;
 					break;
 				case StatToRead.INTELLIGENCE:
-                    text = player.CombatChallengeData.Intellect;
+                    value = player.CombatChallengeData.Intellect;
 					break;
 				default:
 					break;
 				}
 				
-				GetComponent<UIStarLabel>().SetValue(text);
+				GetComponent<UIStarLabel>().SetValue(value);
 			}
 		}
 	}

@@ -24,11 +24,11 @@ public class TechDoorOpenable : MonoBehaviour
 
 			PlayAnimationOn.Play(AnimationToPlay);
 		}
-		if ((bool)GreenLight)
+		if (GreenLight)
 		{
 			GreenLight.SetActive(true);
 		}
-		if ((bool)RedLight)
+		if (RedLight)
 		{
 			RedLight.SetActive(false);
 		}
@@ -43,11 +43,11 @@ public class TechDoorOpenable : MonoBehaviour
 
             PlayAnimationOn.Play(AnimationToPlay);
         }
-        if ((bool)GreenLight)
+        if (GreenLight)
         {
             GreenLight.SetActive(false);
         }
-        if ((bool)RedLight)
+        if (RedLight)
         {
             RedLight.SetActive(true);
         }

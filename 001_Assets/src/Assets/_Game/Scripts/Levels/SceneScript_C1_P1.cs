@@ -58,7 +58,7 @@ public class SceneScript_C1_P1 : LevelScript
         InstancedMonoBehaviour<ComicInputHandler>.Instance.Lock(ComicInputHandler.LockType.ADVENTURE);
         InstancedMonoBehaviour<ComicInputHandler>.Instance.MovingFromWaypoint += Instance_MovingFromWaypoint;
         InstancedMonoBehaviour<ComicInputHandler>.Instance.ArrivedAtWaypoint += Instance_ArrivedAtWaypoint;
-        InstancedMonoBehaviour<ComicInputHandler>.Instance.ComicEventFinished += Instanced_ComicEventFinished;
+        InstancedMonoBehaviour<ComicInputHandler>.Instance.ComicEventFinished += Instance_ComicEventFinished;
 
         UpdateComicTaltarenStats();
 
@@ -110,7 +110,7 @@ public class SceneScript_C1_P1 : LevelScript
 
     #endregion
 
-    private void Instanced_ComicEventFinished(ComicWaypoint wp)
+    private void Instance_ComicEventFinished(ComicWaypoint wp)
     {
         Debug.Log(wp.name);
         switch (wp.name)

@@ -26,18 +26,18 @@ public class SoundClipManager : MonoBehaviour {
         PlayClip(ActiveSource, clip, volume);
     }
 
-    public void PlayRandomClip(float volume, params string[] clipname)
+    public void PlayRandomClip(float volume, params string[] clipNames)
     {
-        string name = clipname[Random.Range(0, clipname.Length)];
+        string clipName = clipNames[Random.Range(0, clipNames.Length)];
 
-        PlayClip(name, volume);
+        PlayClip(clipName, volume);
     }
 
-    public void PlayRandomClip(params string[] clipname)
+    public void PlayRandomClip(params string[] clipNames)
     {
-        string name = clipname[Random.Range(0, clipname.Length)];
+        string clipName = clipNames[Random.Range(0, clipNames.Length)];
 
-        this.PlayClip(name);
+        this.PlayClip(clipName);
     }
 
     void PlayClip(AudioSource source, string clipname, float volume = 1.0f)

@@ -262,9 +262,9 @@ public class TutorialScript : LevelScript {
             case "Adventure01_Bot_Lizard":
                 Challenge adv1Challenge = Challenge.GetChallengeByName("Challenge02_Adventure01_Lizard");
                 Adventure adv1 = Adventure.GetAdventureByName("Adventure01_Cave_Below");
-                LevelScript.StartAdventureToChallenge(adv1, adv1Challenge, (x, y) => {
-                    Debug.Log(y);
-                    if (y == ChallengeOutcome.PLAYER_LOSS)
+                LevelScript.StartAdventureToChallenge(adv1, adv1Challenge, (challenge, outcome) => {
+                    Debug.Log(outcome);
+                    if (outcome == ChallengeOutcome.PLAYER_LOSS)
                         return;
 
                     HasKilledAdventure01Lizard = true;
@@ -357,7 +357,7 @@ public class TutorialScript : LevelScript {
                 break;
             case "Ext_Boss_Slimes":
                 {
-                    StartAdventureToChallenge("Adventure01_Ext_Boss", "Adventure01_Ext_Boss_Challenge", (x, y) => {
+                    StartAdventureToChallenge("Adventure01_Ext_Boss", "Adventure01_Ext_Boss_Challenge", (challenge, outcome) => {
                         GameObject.Find("/Adventure01_Ext_Boss/Doorway").SendMessage("Open", SendMessageOptions.DontRequireReceiver);
                         HasKilledBoss = true;
                     },"Adventure01_Ext_Boss/Slime Trigger");
@@ -445,10 +445,10 @@ public class TutorialScript : LevelScript {
         FinPanel.FadeIn(null, 1.0f);
         yield return new WaitForSeconds(0.75f);
 
-        StartCoroutine(FadeInLabe(FinText));
+        StartCoroutine(FadeInLabel(FinText));
     }
 
-    IEnumerator FadeInLabe(UILabel label)
+    IEnumerator FadeInLabel(UILabel label)
     {
         while(true)
         {
@@ -575,11 +575,11 @@ public class TutorialScript : LevelScript {
 
     void SaveReturnToChapterSelection()
     {
-        PlayerCharacter taltaren = InstancedMonoBehaviour<PlayerTeam>.Instance.GetCharacter("Taltaren");
-        taltaren.SaveLevelData();
+        PlayerCharacter character = InstancedMonoBehaviour<PlayerTeam>.Instance.GetCharacter("Taltaren");
+        character.SaveLevelData();
 
-        taltaren = InstancedMonoBehaviour<PlayerTeam>.Instance.GetCharacter("Tlob");
-        taltaren.SaveLevelData();
+        character = InstancedMonoBehaviour<PlayerTeam>.Instance.GetCharacter("Tlob");
+        character.SaveLevelData();
 
         LevelScript.SetLevelCompleted(1);
 

@@ -188,7 +188,7 @@ public class UpdatedCombatChallengeEntity : MonoBehaviour
     }
     #region Attack
 
-    public virtual Ability AttackAblity
+    public virtual Ability AttackAbility
     {
         get { return InstancedMonoBehaviour<AbilityData>.Instance.GetAbility(AttackSkill); }
     }
@@ -465,9 +465,9 @@ public class UpdatedCombatChallengeEntity : MonoBehaviour
         {
             PlayAnimation("LightHit");
 
-            var normlizedTime = GetAnimation("LightHit").length;
+            var lightHitLength = GetAnimation("LightHit").length;
 
-            LAHelpers.ExecuteIn(normlizedTime*0.95f, () =>
+            LAHelpers.ExecuteIn(lightHitLength*0.95f, () =>
             {
                 if (Alive)
                 {

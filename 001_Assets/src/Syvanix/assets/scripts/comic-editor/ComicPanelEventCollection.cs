@@ -229,7 +229,7 @@ public class ComicPanelEventCollection : MonoBehaviour {
 
 
     [ContextMenu("Add Black Quad Event")]
-    void RenameAndSetWaypoint() {
+    void AddBlackQuadEvent() {
         var go = (GameObject)Instantiate(Resources.Load("Black Event"));
         go.transform.parent = transform;
         go.transform.localPosition = Vector3.zero;

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 public class LanguageSpeechBubbleEvent : ComicPanelEvent {
@@ -8,9 +7,6 @@ public class LanguageSpeechBubbleEvent : ComicPanelEvent {
     public LanguageSpeechSubBubbleEvent BubbleSpanish;
     public LanguageSpeechSubBubbleEvent BubbleItalian;
     public LanguageSpeechSubBubbleEvent BubbleFrench;
-
-
-    private static Dictionary<string, int> ke;
 
 
     private LanguageSpeechSubBubbleEvent ActiveBubble {

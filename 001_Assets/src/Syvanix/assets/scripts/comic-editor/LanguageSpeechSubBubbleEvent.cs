@@ -48,7 +48,7 @@ public class LanguageSpeechSubBubbleEvent : MonoBehaviour {
             }
 
             if ( i % 3 == 0 ) {
-                InstancedMonoBehaviour<SoundManager>.Instance.GetManager("TEXT").PlayClip("text_loop", 0.25f);
+                InstancedMonoBehaviour<SoundManager>.Instance.GetManager("TEXT").PlayClip("text_loop", SoundManager.EFFECT_SOUND);
             }
 
             if ( i >= text.Length ) {

@@ -26,7 +26,7 @@ public class NewPageSwipe : MonoBehaviour {
 
     public Camera Cam;
     public GameObject CamHolder;
-    private GameObject ComicInputHandler;     // Access to comic to see what Waypoint it is on
+    private GameObject ComicInputHandlerObject;     // Access to comic to see what Waypoint it is on
     private ComicWaypoint CurrentWaypoint;     // Waypoint comic is on currently
 
     public ComicWaypoint newLockPoint;    // Lock point for situations where it is different than current point
@@ -50,7 +50,7 @@ public class NewPageSwipe : MonoBehaviour {
     #region Initialization Functions
     // Use this for initialization
     void Start() {
-        this.ComicInputHandler = GameObject.Find("Comic Input Handler");
+        this.ComicInputHandlerObject = GameObject.Find("Comic Input Handler");
 
     }
 
@@ -58,7 +58,7 @@ public class NewPageSwipe : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
-        NewComicInputHandler comic = this.ComicInputHandler.GetComponent<NewComicInputHandler>();
+        NewComicInputHandler comic = this.ComicInputHandlerObject.GetComponent<NewComicInputHandler>();
         if ( Input.GetMouseButtonDown(0) ) {
             this.startedSwipePoint = Input.mousePosition;
         }
@@ -77,7 +77,7 @@ public class NewPageSwipe : MonoBehaviour {
 
     // Function to clamp the camera movement and set whether the camera is on a waypoint
     public void WaypointCheck() {
-        CurrentWaypoint = this.ComicInputHandler.GetComponent<NewComicInputHandler>().CurrentWaypoint;   // Get current waypoint
+        CurrentWaypoint = this.ComicInputHandlerObject.GetComponent<NewComicInputHandler>().CurrentWaypoint;   // Get current waypoint
 
         if ( CurrentWaypoint == null ) {
             Debug.Log("Current WAypoint is null!");

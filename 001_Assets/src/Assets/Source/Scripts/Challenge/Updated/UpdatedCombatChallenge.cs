@@ -88,7 +88,7 @@ public class UpdatedCombatChallenge : Challenge {
         if (ChallengeSoundtrack != null) {
             SoundtrackBeforeChallenge = InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").CurrentMainSource.clip;
 			SoundtrackVolumeBeforeChallenge = InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").CurrentMainSource.volume;
-            InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").FadeToClip(ChallengeSoundtrack, 0.1f, 0);
+            InstancedMonoBehaviour<SoundManager>.Instance.GetManager<MultiTrackSoundClipMananger>("MUSIC").FadeToClip(ChallengeSoundtrack, SoundManager.MUSIC_VOLUME, 0);
         }
         IsRestartPlay = isRestart;
         hasEnded = false;
@@ -447,12 +447,12 @@ public class UpdatedCombatChallenge : Challenge {
                 } else if (updatedCombatChallengeEntity.OnPlayerTeam) {
                     currentContext = null;
                     UpdateTargetIndicators();
-                    InstancedMonoBehaviour<ActionWheel>.Instance.InitializeOnUnitAndAndDisplayIfNew(updatedCombatChallengeEntity, this);
+                    InstancedMonoBehaviour<ActionWheel>.Instance.InitializeOnUnitAndDisplayIfNew(updatedCombatChallengeEntity, this);
                 }
             } else if (updatedCombatChallengeEntity.OnPlayerTeam && updatedCombatChallengeEntity.CombatChallengeAI == null) {
                 currentContext = null;
                 UpdateTargetIndicators();
-                InstancedMonoBehaviour<ActionWheel>.Instance.InitializeOnUnitAndAndDisplayIfNew(updatedCombatChallengeEntity, this);
+                InstancedMonoBehaviour<ActionWheel>.Instance.InitializeOnUnitAndDisplayIfNew(updatedCombatChallengeEntity, this);
             }
         }
     }
@@ -472,7 +472,7 @@ public class UpdatedCombatChallenge : Challenge {
                     if (entity) {
                         HandleEntityClicked(entity);
                     } else if (currentContext != null) {
-                        InstancedMonoBehaviour<ActionWheel>.Instance.InitializeOnUnitAndAndDisplayIfNew(currentContext.NewCaster, this);
+                        InstancedMonoBehaviour<ActionWheel>.Instance.InitializeOnUnitAndDisplayIfNew(currentContext.NewCaster, this);
                         currentContext = null;
                         SoundManager.PlaySound("UI", "woodblock_disabled", SoundManager.EFFECT_SOUND);
                         UpdateTargetIndicators();
