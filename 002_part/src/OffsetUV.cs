@@ -4,9 +4,6 @@ public class OffsetUV : UnityEngine.MonoBehaviour
     public UnityEngine.Vector2[] Speed;
     public string[] TextureName;
     private UnityEngine.Vector2[] offset;
-    public OffsetUV()
-    {
-    }
     public void  Start ()
     {
         int i;
@@ -15,7 +12,7 @@ public class OffsetUV : UnityEngine.MonoBehaviour
         for (i=0;i<Speed.Length;i++)
         {
             renderer.sharedMaterial.SetTextureOffset(TextureName[i],v);
-        };
+        }
     }
     public void  Update ()
     {
@@ -35,8 +32,8 @@ public class OffsetUV : UnityEngine.MonoBehaviour
                 if(v.x<-1)
                 {
                     v.x=v.x+1;
-                };
-            };
+                }
+            }
             if(v.y>1)
             {
                 v.y=v.y-1;
@@ -46,10 +43,10 @@ public class OffsetUV : UnityEngine.MonoBehaviour
                 if(v.y<-1)
                 {
                     v.y=v.y+1;
-                };
-            };
+                }
+            }
             offset[i]=v;
             renderer.sharedMaterial.SetTextureOffset(TextureName[i],v);
-        };
+        }
     }
 }
