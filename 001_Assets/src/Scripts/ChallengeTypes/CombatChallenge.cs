@@ -37,10 +37,6 @@ public class CombatChallenge : Challenge
 
     bool isPaused = false;
 
-    public CombatChallenge()
-    {
-    }
-
     [ContextMenu("Hello")]
     void Test()
     {
